@@ -1,0 +1,39 @@
+using System;
+using pelnoLio.Models;
+using pelnoLio.Utils;
+
+namespace pelnoLio.BLL
+{
+    public partial class NewOrderService : pelnoLio.BLL.Base.BaseBLL
+    {
+        public bool DelWatch(dynamic dy)
+        {
+            try
+            {
+                var dyobj = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                if (dyobj == null || dyobj.isdel != 1)
+                {
+                    Log.Error($"删除手表操作类型错误");
+                    return false;
+                }
+                try
+                {
+                    db.BeginTran();
+                    db.Updateable<OrdermasterModel>(dyobj).UpdateColumnsIF(dyobj != null && dyobj.isdel == 1, c => c.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+                    db.CommitTran();
+                }
+                catch (Exception ex)
+                {
+                    db.RollbackTran();
+                    throw ex;
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Log.Error($"删除手表操作异常", ex);
+            }
+            return false;
+        }
+    }
+}

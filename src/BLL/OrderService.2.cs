@@ -1,0 +1,48 @@
+using Newtonsoft.Json.Linq;
+using SqlSugar;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using pelnoLio.BLL.Base;
+using pelnoLio.Models;
+using pelnoLio.ORM.sqlserver;
+using pelnoLio.Utils;
+
+namespace pelnoLio.BLL
+{
+    public partial class OrderService : BaseBLL
+    {
+        /// <summary>
+        /// 保存内部调拨,这个方法型号交给ostype控制
+        /// </summary>
+        /// <returns></returns>
+        public bool SaveInTransfer(dynamic dy)
+        {
+            try
+            {
+                OrderdetailMdoel OrderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                List<ImgModel> imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+                List<PayModel> payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModel));
+                OrderdetailMdoel.opertype = 30;
+                payModels = payModels.Where(p => p.paytype == 31 || p.paytype == 30)?.ToList();
+                payModels.ForEach(m => { m.masterid = OrderdetailMdoel.id; });
+                imgModels.ForEach(m => { m.masterid = OrderdetailMdoel.id; });
+                db.BeginTran();
+                var payStorage = db.Storageable(payModels).ToStorage();
+                payStorage.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                payStorage.AsUpdateable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                var imgStorage = db.Storageable(imgModels).ToStorage();
+                imgStorage.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                imgStorage.AsUpdateable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                db.CommitTran();
+                return true;
+            }
+            catch (Exception e)
+            {
+                db.RollbackTran();
+                Log.Error("内部调拨异常", e);
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+
+using pelnoLio.Models;
+using pelnoLio.Utils;
+using pelnoLio.DAL.Helper;
+using System.Web;
+
+//订单管理
+namespace pelnoLio.BLL
+{
+    public class OrderService : Base.BaseBLL
+    {
+        /**
+         * 处理添加
+         */
+        public bool SaveCheck(dynamic dy) 
+        {
+            try
+            {
+                var master = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                var detail = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                var imgs = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+                var pays = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
+
+                db.BeginTran();
+                detail.masterid = master.id;
+                detail.opertype = 8;//盘点
+
+                int wid = db.Insertable(detail).IgnoreColumns(new[] { "updatetime", "createtime" }).ExecuteReturnIdentity();
+                imgs.ForEach(m => m.masterid = wid);
+                db.Insertable(imgs).IgnoreColumns(new[] { "updatetime", "createtime" }).ExecuteCommand();
+                db.CommitTran();
+
+                return true;
+            }
+            catch (Exception ex) {
+                db.RollbackTran();
+                Log.Error("盘点手表异常", ex);
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using pelnoLio.BLL.Base;
+using pelnoLio.Models;
+using pelnoLio.Utils;
+
+namespace pelnoLio.BLL
+{
+    public partial class OrderService : BaseBLL
+    {
+        public bool SaverRefund(dynamic dy)
+        {
+            try
+            {
+                var master = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                var d = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                var i = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
+                var g = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+                db.BeginTran();
+                d.masterid = master.id;
+                if (d.opertype != 13 && d.opertype != 9)
+                {
+                    db.RollbackTran();
+                    return false;
+                }
+                if (d.opertype == 13)
+                {
+                    db.Updateable(master)
+                              .UpdateColumns(it => new { it.odertype })
+                              .IgnoreColumns(new string[] { "updatetime", "createtime" })
+                              .ExecuteCommand();
+                }
+                var did = db.Insertable(d)
+                    .IgnoreColumns(new string[] { "updatetime", "createtime" })
+                    .ExecuteReturnIdentity();
+                i.ForEach(m => m.masterid = did);
+                g.ForEach(m => m.masterid = did);
+                db.Insertable(i)
+                    .IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+                db.Insertable(g)
+                    .IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+
+                db.CommitTran();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                db.RollbackTran();
+                Log.Error("退款异常", ex);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// 删除工单（标记删除）
+        /// </summary>
+        /// <param name="dy">包含工单主表数据的对象</param>
+        /// <returns>是否删除成功</returns>
+        public bool DelOrder(dynamic dy)
+        {
+            try
+            {
+                var order = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                if (order == null || order.isdel != 1)
+                {
+                    Log.Error("删除工单操作类型错误", null);
+                    return false;
+                }
+                try
+                {
+                    db.BeginTran();
+                    db.Updateable(order)
+                    .UpdateColumnsIF(order != null && order.isdel == 1, g => g.isdel)
+                    .IgnoreColumns(new string[] { "updatetime", "createtime" })
+                    .ExecuteCommand();
+                    db.CommitTran();
+                }
+                catch (Exception ex)
+                {
+                    db.RollbackTran();
+                    throw ex;
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Log.Error("删除工单操作异常", ex);
+            }
+            return false;
+        }
+    }
+}

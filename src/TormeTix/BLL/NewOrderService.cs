@@ -1,0 +1,94 @@
+using Newtonsoft.Json;
+using SqlSugar;
+using System;
+using System.Collections.Generic;
+using pelnoLio.BLL.Base;
+using pelnoLio.Models;
+using pelnoLio.Utils;
+using pelnoLio.ViewModels.OrderDetail;
+
+namespace pelnoLio.BLL
+{
+    public partial class NewOrderService : BaseBLL
+    {
+
+        /// <summary>
+        /// 退款/拒绝退款
+        /// </summary>
+        /// <returns></returns>
+        public bool SaverRefund(dynamic dy)
+        {
+            try
+            {
+                OrdermasterModel OrdermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                OrderdetailMdoel orderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                List<ImgModel> imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+                List<PayModel> payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
+                db.BeginTran();
+                orderdetailMdoel.masterid = OrdermasterModel.id;
+
+                
+                if (orderdetailMdoel.opertype != (int)radtionSet.操作类型.拒绝退款
+                    && orderdetailMdoel.opertype != (int)radtionSet.操作类型.退款
+                    )
+                    return false;
+
+                if (orderdetailMdoel.opertype == (int)radtionSet.操作类型.拒绝退款
+                    ) //拒绝退款
+                {
+                    OrdermasterModel.odertype = 1;
+                    db.Updateable<OrdermasterModel>(OrdermasterModel)
+                        .UpdateColumns(it => new { it.odertype })
+                        .IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                }
+
+                imgModels.ForEach(m => m.masterid = OrdermasterModel.id);
+                 
+                db.Insertable(orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                db.Insertable(imgModels).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+
+                db.CommitTran();
+                return true;
+
+            }
+            catch (Exception ep)
+            {
+                db.RollbackTran();
+                Log.Error("退款异常", ep);
+            }
+            return false;
+        }
+
+
+        public bool DelOrder(dynamic dy) {
+            try
+            {
+
+                OrderdetailMdoel orderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                if (orderdetailMdoel == null || orderdetailMdoel.isdel != 1)
+                {
+                    Log.Error("删除工单操作类型错误", null);
+                    return false;
+                }
+                try
+                {
+                    db.BeginTran();
+                    // 修改工单状态
+                    db.Updateable(orderdetailMdoel).UpdateColumnsIF(orderdetailMdoel != null && orderdetailMdoel.isdel == 1, it => it.isdel).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                    db.CommitTran();
+                }
+                catch (Exception ep)
+                {
+                    db.RollbackTran();
+                    throw ep;
+                }
+                return true;
+            }
+            catch (Exception ep)
+            {
+                Log.Error("删除工单操作异常", ep);
+            }
+            return false;
+        }
+    }
+}

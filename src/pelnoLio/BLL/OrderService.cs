@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using pelnoLio.DAL;
+using pelnoLio.DBHelper;
+using pelnoLio.Models;
+using pelnoLio.BLL.Base;
+using System.Data;
+using SqlSugar;
+using pelnoLio.Utils;
+
+namespace pelnoLio.BLL
+{
+    public class OrderService : BaseBLL
+    {
+
+        public bool SaveOrder(dynamic dy)
+        {
+
+
+
+            try
+            {
+                return false;
+                
+            }
+            catch (Exception ex)
+            {
+                db.RollbackTran();
+                Log.Error("新增工单回收手表异常", ex);
+
+            }
+            return false;
+        }
+
+
+        //修改工单和订单
+
+        public bool UpdateOrder(dynamic dy)
+        {
+            try
+            {
+                OrdermasterModel OrdermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+
+                OrderdetailMdoel OrderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+
+                List<ImgModel> imglist = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+
+                List<PayModel> paylist = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
+
+
+                db.BeginTran();
+                db.Updateable(OrdermasterModel).IgnoreColumns(o => new { o.updatetime,o.createtime }).ExecuteCommand();
+                db.Updateable(OrderdetailMdoel).IgnoreColumns(o => new { o.sellorderno, o.orderno, o.updatetime, o.createtime }).ExecuteCommand();
+
+                var exception = db.Storageable(imglist).ToStorage();
+                exception.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+                exception.AsUpdateable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+
+                paylist.ForEach(m=> {
+                    m.masterid = OrderdetailMdoel.id;
+                    if (m.branchid == 0)
+                    {
+                        if (OrdermasterModel.branchid == 0)
+                        {
+                            int branchid = db.Queryable<UserModel>().Where(o => o.id == OrdermasterModel.operid).Select(o => o.branchId).First();
+                            m.branchid = branchid;
+                        }
+                        else
+                        {
+                            m.branchid = OrdermasterModel.branchid;
+                        }
+
+                    }
+                   
+                     });
+                var exception2 = db.Storageable(paylist).ToStorage();
+                exception2.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+                exception2.AsUpdateable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+
+                db.CommitTran();
+                return true;
+                }
+                catch (Exception ex)
+            {
+                db.RollbackTran();
+                Log.Error("修改手表异常", ex);
+
+            }
+            return false;
+        }
+
+        public bool UpdateOrderImg(dynamic dy)
+        {
+            try
+            {
+
+                List<ImgModel> imglist = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+
+                db.BeginTran();
+
+                var exception = db.Storageable(imglist).ToStorage();
+                exception.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+                exception.AsUpdateable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+
+                db.CommitTran();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                db.RollbackTran();
+                Log.Error("修改图片异常", ex);
+
+            }
+            return false;
+        }
+    }
+}
