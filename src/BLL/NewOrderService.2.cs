@@ -10,7 +10,7 @@ namespace pelnoLio.BLL
         {
             try
             {
-                var dyobj = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                OrdermasterModel dyobj = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
                 if (dyobj == null || dyobj.isdel != 1)
                 {
                     Log.Error($"删除手表操作类型错误");

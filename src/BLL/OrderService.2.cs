@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using pelnoLio.BLL.Base;
 using pelnoLio.Models;
-using pelnoLio.ORM.sqlserver;
 using pelnoLio.Utils;
 
 namespace pelnoLio.BLL

@@ -3,13 +3,12 @@ using System.Collections.Generic;
 
 using pelnoLio.Models;
 using pelnoLio.Utils;
-using pelnoLio.DAL.Helper;
 using System.Web;
 
 //订单管理
 namespace pelnoLio.BLL
 {
-    public class OrderService : Base.BaseBLL
+    public partial class OrderService : Base.BaseBLL
     {
         /**
          * 处理添加
@@ -20,7 +19,7 @@ namespace pelnoLio.BLL
             {
                 var master = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
                 var detail = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
-                var imgs = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+                List<ImgModel> imgs = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
                 var pays = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
 
                 db.BeginTran();

@@ -4,46 +4,12 @@ using System.Linq;
 using pelnoLio.Models;
 using pelnoLio.BLL.Base;
 using pelnoLio.Utils;
-using pelnoLio.BLL.Service;
 using SqlSugar;
-using pelnoLio.Share;
 using System.Data;
-using pelnoLio.Models.OrderModel;
-using Aop.Api.Util;
-using pelnoLio.Models.WaterModel;
-using pelnoLio.Models.Common;
-using pelnoLio.Models.EquModel;
-using pelnoLio.Models.WaChargeKeyModel;
-using pelnoLio.Models.ReceivablesModel;
-using pelnoLio.Models.WaPaysModel;
-using pelnoLio.Models.Cache;
-using pelnoLio.Models.VerificationLogModel;
-using pelnoLio.Share.Service;
-using pelnoLio.Models.OldAppModel;
-using pelnoLio.Models.PayModel;
-using pelnoLio.Models.CouponModel;
-using pelnoLio.Models.RechargeModel;
-using pelnoLio.Models.RechargeVipModel;
-using pelnoLio.Models.Divy;
-using pelnoLio.Models.PayModel.ViewModels;
-using pelnoLio.Models.WaCardChangeDetailsModel;
-using pelnoLio.Models.ProductModel;
-using pelnoLio.Models.OperationLogModel;
-using pelnoLio.Models.WaFlushingLogModel;
-using pelnoLio.Models.WashesStores.ViewModels;
-using pelnoLio.Models.WaBalanceOrderModel;
-using pelnoLio.Models.RefundDetailModel;
-using pelnoLio.Models.LeagueModels;
-using static pelnoLio.Models.PeltavexEnum;
-using pelnoLio.Models.CarModel;
-using pelnoLio.Models.StaffModel;
-using pelnoLio.Models.StationModel;
-using pelnoLio.Models.Station;
-using pelnoLio.Models.ReportModel;
 
 namespace pelnoLio.BLL
 {
-    public class OrderService : BaseBLL
+    public partial class OrderService : BaseBLL
     {
         //公司订单
         public List<ReportBillApiModel> GetReportBillApiModels(dynamic dy)

@@ -26,6 +26,41 @@ namespace pelnoLio.BLL
         }
 
         /// <summary>
+        /// 密码登录：账号、密码匹配且未删除的用户，带角色权限；无则 null
+        /// </summary>
+        /// <param name="dy"></param>
+        /// <returns></returns>
+        public UserModel Login(dynamic dy)
+        {
+            string account = dy.account, password = dy.password;
+            UserModel user = db.Queryable<UserModel>().Where(u => u.account == account && u.password == password && u.isdel != (int)IsDel.Delete).First();
+            if (user != null)
+            {
+                user.rolepower = db.Queryable<RoleModel>().Where(r => r.id == user.roleid).Select(r => r.rolepower).First();
+            }
+            return user;
+        }
+
+        /// <summary>
+        /// 获取用户列表（未删除）
+        /// </summary>
+        /// <returns></returns>
+        public List<UserModel> GetUserModels()
+        {
+            return db.Queryable<UserModel>().Where(u => u.isdel != (int)IsDel.Delete).ToList();
+        }
+
+        /// <summary>
+        /// 根据角色获取用户列表
+        /// </summary>
+        /// <param name="userModel"></param>
+        /// <returns></returns>
+        public List<UserModel> GetUserModelsByRole(UserModel userModel)
+        {
+            return db.Queryable<UserModel>().Where(u => u.roleid == userModel.roleid).ToList();
+        }
+
+        /// <summary>
         /// 获取某用户信息
         /// </summary>
         /// <param name="userModel"></param>

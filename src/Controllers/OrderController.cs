@@ -666,7 +666,7 @@ namespace pelnoLio.Controllers
                 {
                     int total = 0;
                     var pageData = orderService.GetPerformance(dy, out total, false);
-                    list = pageData.modelList;
+                    list = pageData.rows;
                 }
 
                 if (list == null || list.Count <= 0)

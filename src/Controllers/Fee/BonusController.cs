@@ -10,10 +10,7 @@ using pelnoLio.BLL;
 using pelnoLio.Models;
 using System.Web.Http.Results;
 using pelnoLio.Utils;
-using pelnoLio.DataAccess;
-using pelnoLio.Models.Base.Request;
 using System.Collections.Generic;
-using System.Web.Http.Cors;
 using pelnoLio.Controllers.Base;
 
 namespace pelnoLio.Controllers

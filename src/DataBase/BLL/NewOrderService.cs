@@ -19,9 +19,9 @@ namespace pelnoLio.BLL
                 // 保存本单入Master
                 // 保存本单入Detail
                 // 保存本单入Img
-                var OrdermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                OrdermasterModel OrdermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
                 var orderdetail = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
-                var ImgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+                List<ImgModel> ImgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
                 var PayModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
                 if (!new List<int> { 2, 3, 4, 6, 9, 12 }.Contains(orderdetail.opertype)) return false;// 2 b2b订单 3 异常订单  4 保存订单  6补价定价  完成定价 10补价申请(废弃) 11补价通过(废弃) 12补价提交
                 if (orderdetail.opertype == 2) OrdermasterModel.odertype = 2;//b2b订单
@@ -48,7 +48,7 @@ namespace pelnoLio.BLL
                 //通知给定价员
                 if (OrdermasterModel.odertype == 4)
                 {
-                    var query = db.Queryable<UserModel>().Where(u => u.IsPower("2305")).ToList();
+                    var query = db.Queryable<UserModel>().LeftJoin<RoleModel>((u, r) => r.id == u.roleid).Where((u, r) => r.rolepower.Contains("2305;")).ToList();
                     foreach (var item in query)
                     {
                         var msg = new MessageModel() { msg_text = "您有一条新定价消息，点击定价！", other1 = OrdermasterModel.orderno, operid = item.id, isread = 0 };

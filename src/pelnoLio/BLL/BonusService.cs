@@ -240,7 +240,7 @@ namespace pelnoLio.BLL
             try
             {
                 var bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(r.bonusmasterModel));
-                var bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(r.bonusdetailModels));
+                List<BonusdetailModel> bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(r.bonusdetailModels));
                 db.BeginTran();
                 int mid = db.Insertable(bonusmasterModel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteReturnIdentity();
                 bonusdetailModels.ForEach(m =>
@@ -300,7 +300,7 @@ namespace pelnoLio.BLL
             try
             {
                 BonusmasterModel bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(r.bonusmasterModel));
-                var bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(r.bonusdetailModel));
+                List<BonusdetailModel> bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(r.bonusdetailModel));
 
                 if (bonusmasterModel == null || bonusmasterModel.isdel != 1)
                 {
@@ -351,7 +351,7 @@ namespace pelnoLio.BLL
             int pageIndex = 1, pageSize = 10;
             totalCount = 0;
 
-            var bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(r.bonusmasterModel));
+            BonusmasterModel bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(r.bonusmasterModel));
             int i = 0;
             pageIndex = int.TryParse((string)r.PageIndex, out i) ? i : 1;
 
@@ -396,6 +396,17 @@ namespace pelnoLio.BLL
             }).ToList();
         }
 
+
+        /// <summary>
+        /// 获取业绩统计列表 - 不分页
+        /// </summary>
+        /// <param name="r"></param>
+        /// <returns></returns>
+        public List<BonusmasterModel> GetBonusModel(dynamic r)
+        {
+            int totalCount = 0;
+            return GetBonusModelPage(r, out totalCount, false);
+        }
         #endregion
     }
 }

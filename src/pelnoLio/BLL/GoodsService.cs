@@ -130,7 +130,7 @@ namespace pelnoLio.BLL
         /// <summary>
         /// 获取商品列表
         /// </summary>
-        public List<GoodsApiModel> GetGoodsModelPage(dynamic dy, out int totalCount)
+        public List<GoodsApiModel> GetGoodsModelPage(dynamic dy, out int totalCount, bool isPage = true)
         {
             GoodsModel goodsModel = SerializeHelper.JsonDeserialize<GoodsModel>(SerializeHelper.JsonSerialize(dy.goodsModel));
             int index = 1;
@@ -139,10 +139,11 @@ namespace pelnoLio.BLL
             int parsed;
             index = int.TryParse((string)dy.PageIndex, out parsed) ? parsed : 1;
             size = int.TryParse((string)dy.PageCount, out parsed) ? parsed : 10;
-            var goodsModels = db.Queryable<GoodsModel>().Where(g => g.isdel != 1)
+            var query = db.Queryable<GoodsModel>().Where(g => g.isdel != 1)
                 .WhereIF(goodsModel != null && goodsModel.id!=0, g => g.id == goodsModel.id)
                 .WhereIF(goodsModel != null && !string.IsNullOrWhiteSpace(goodsModel.goodsname), g => g.goodsname == goodsModel.goodsname)
-                .OrderByDescending(o => o.updatetime).ToPageList(index, size, ref totalCount);
+                .OrderByDescending(o => o.updatetime);
+            var goodsModels = isPage ? query.ToPageList(index, size, ref totalCount) : query.ToList();
             var goodsIds = goodsModels.Select(x => x.id).ToList();
             var orderdetailMdoels = db
             .Queryable<GoodsDetailModel>().Where(p => goodsIds.Contains(p.goodsid)).ToList()
@@ -162,6 +163,14 @@ namespace pelnoLio.BLL
             .ToList();
             return dynamicGoodsModels;
             
+        }
+        /// <summary>
+        /// 获取商品列表（不分页）
+        /// </summary>
+        public List<GoodsApiModel> GetGoodsModel(dynamic dy)
+        {
+            int totalCount = 0;
+            return GetGoodsModelPage(dy, out totalCount, false);
         }
         /// <summary>
         /// 新增类别

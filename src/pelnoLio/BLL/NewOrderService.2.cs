@@ -5,20 +5,27 @@ using System.Linq;
 using System.Linq.Expressions;
 using pelnoLio.BLL.Base;
 using pelnoLio.Utils;
-using pelnoLio.Dto;
 using pelnoLio.Models;
-using pelnoLio.Common;
 using Newtonsoft.Json;
 using System.Data.SqlClient;
 using SqlSugar;
-using pelnoLio.Config;
-using Common;
 using System.Security.Policy;
 using System.Data.Common;
 namespace pelnoLio.BLL
 {
     public partial class NewOrderService : BaseBLL
     {
+        /// <summary>
+        /// 按参数查询工单（同 OrderService.GetOrderModel）
+        /// </summary>
+        public List<OrderApiModel> GetOrderModel(dynamic dy)
+        {
+            using (OrderService orderService = new OrderService())
+            {
+                return orderService.GetOrderModel(dy);
+            }
+        }
+
         public List<OrderApiModel> GetOrderModelPage(dynamic dy, out int totalCount)
         {
             int currentPage = 1;

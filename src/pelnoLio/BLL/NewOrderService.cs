@@ -8,7 +8,7 @@ namespace pelnoLio.BLL
     /// <summary>
     /// 发单
     /// </summary>
-    public class NewOrderService : Base.BaseBLL
+    public partial class NewOrderService : Base.BaseBLL
     {
         /// <summary>
         /// 保存工单

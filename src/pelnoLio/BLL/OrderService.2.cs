@@ -9,7 +9,7 @@ using pelnoLio.Utils;
 
 namespace pelnoLio.BLL
 {
-    public class OrderService : BaseBLL
+    public partial class OrderService : BaseBLL
     {
         /// <summary>
         /// 内部调拨

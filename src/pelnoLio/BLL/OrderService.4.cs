@@ -6,8 +6,6 @@ using System.Web;
 using System.Web.UI;
 using SqlSugar;
 using pelnoLio.BLL.Base;
-using pelnoLio.Excel;
-using pelnoLio.HttpPost;
 using pelnoLio.Models;
 using pelnoLio.Utils;
 

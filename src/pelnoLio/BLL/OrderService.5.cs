@@ -3,8 +3,6 @@ using System.Net.Http;
 using System.Web;
 using System.Dynamic;
 using pelnoLio.BLL.Base;
-using pelnoLio.Model;
-using pelnoLio.Common;
 
 namespace pelnoLio.BLL
 {

@@ -7,13 +7,11 @@ using pelnoLio.Models;
 using pelnoLio.Utils;
 using System.Linq.Expressions;
 using System.Dynamic;
-using static pelnoLio.Utils.common;
 using pelnoLio.BLL.Base;
-using pelnoLio.BLL.Infrastructure;
 
 namespace pelnoLio.BLL
 {
-    public class OrderService:BaseBLL
+    public partial class OrderService:BaseBLL
     {
         public dynamic GetPerformance(dynamic dy1, out int totalCount, bool isPage = true)
         {

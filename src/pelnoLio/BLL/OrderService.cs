@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using pelnoLio.DAL;
-using pelnoLio.DBHelper;
 using pelnoLio.Models;
 using pelnoLio.BLL.Base;
 using System.Data;
@@ -11,7 +9,7 @@ using pelnoLio.Utils;
 
 namespace pelnoLio.BLL
 {
-    public class OrderService : BaseBLL
+    public partial class OrderService : BaseBLL
     {
 
         public bool SaveOrder(dynamic dy)
@@ -21,7 +19,10 @@ namespace pelnoLio.BLL
 
             try
             {
-                return false;
+                using (NewOrderService newOrderService = new NewOrderService())
+                {
+                    return newOrderService.SaveOrderNew(dy);
+                }
                 
             }
             catch (Exception ex)
@@ -51,7 +52,7 @@ namespace pelnoLio.BLL
 
                 db.BeginTran();
                 db.Updateable(OrdermasterModel).IgnoreColumns(o => new { o.updatetime,o.createtime }).ExecuteCommand();
-                db.Updateable(OrderdetailMdoel).IgnoreColumns(o => new { o.sellorderno, o.orderno, o.updatetime, o.createtime }).ExecuteCommand();
+                db.Updateable(OrderdetailMdoel).IgnoreColumns(o => new { o.orderno, o.updatetime, o.createtime }).ExecuteCommand();
 
                 var exception = db.Storageable(imglist).ToStorage();
                 exception.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();

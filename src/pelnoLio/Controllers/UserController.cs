@@ -4,7 +4,6 @@ using System.Web.Http;
 using pelnoLio.BLL;
 using pelnoLio.BLL.Base;
 using pelnoLio.Controllers.Base;
-using pelnoLio.DAL;
 using pelnoLio.Models;
 using pelnoLio.Models.Base;
 using pelnoLio.Utils;

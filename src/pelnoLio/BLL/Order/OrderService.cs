@@ -1,5 +1,4 @@
 using System;
-using pelnoLio.BLL.Bonus;
 using pelnoLio.BLL.Base;
 using pelnoLio.Models;
 using pelnoLio.Utils;

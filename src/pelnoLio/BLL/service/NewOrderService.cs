@@ -2,11 +2,7 @@ using SqlSugar;
 using System;
 using System.Collections.Generic;
 using pelnoLio.BLL.Base;
-using pelnoLio.BLL.Entity;
 using pelnoLio.Models;
-using pelnoLio.Models.Common;
-using pelnoLio.Models.Param;
-using pelnoLio.Models.View;
 using pelnoLio.Utils;
 
 namespace pelnoLio.BLL
@@ -16,7 +12,7 @@ namespace pelnoLio.BLL
         public bool UpdateOrder(dynamic dy)
         {
             try {
-                List<OrdermasterModel> ordermasterModels = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                List<OrdermasterModel> ordermasterModels = SerializeHelper.JsonDeserialize<List<OrdermasterModel>>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
                 OrderdetailMdoel orderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel)) ;
                 List<ImgModel> imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
                 List<PayModel> payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));

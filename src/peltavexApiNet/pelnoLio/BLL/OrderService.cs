@@ -7,7 +7,7 @@ using pelnoLio.Utils;
 
 namespace pelnoLio.BLL
 {
-    public class OrderService : BaseBLL
+    public partial class OrderService : BaseBLL
     {
         public bool SaveChange(dynamic dy)
         {

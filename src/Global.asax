@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="pelnoLio.WebApiApplication" Language="C#" %>
