@@ -59,7 +59,7 @@ namespace SqlSugar
         /// <summary>A condition that meets a null on the row is false for that row, as SQL's NULL.</summary>
         public static Func<object[], bool> Condition(LambdaExpression lambda, Expression body = null)
         {
-            var f = OverRow<bool>(lambda, body);
+            var f = OverRow<bool>(lambda, new SqlNulls().Visit(body ?? lambda.Body));
             return row => { try { return f(row); } catch (NullReferenceException) { return false; } catch (InvalidOperationException) { return false; } };
         }
 
@@ -76,6 +76,26 @@ namespace SqlSugar
             var body = lambda.Body is UnaryExpression u ? u.Operand : lambda.Body;
             if (body is NewExpression n) return n.Arguments.OfType<MemberExpression>().Select(m => m.Member.Name);
             return new[] { ((MemberExpression)body).Member.Name };
+        }
+
+        /// <summary>a == b and a != b are false where either side is null, as in SQL; x == null stays a null test.</summary>
+        class SqlNulls : ExpressionVisitor
+        {
+            protected override Expression VisitBinary(BinaryExpression node)
+            {
+                var b = (BinaryExpression)base.VisitBinary(node);
+                if ((b.NodeType != ExpressionType.Equal && b.NodeType != ExpressionType.NotEqual) || !CanBeNull(b.Left) || !CanBeNull(b.Right)) return b;
+                return Expression.AndAlso(Expression.AndAlso(NotNull(b.Left), NotNull(b.Right)), b);
+            }
+
+            static bool CanBeNull(Expression e)
+            {
+                var inner = e is UnaryExpression u && u.NodeType == ExpressionType.Convert ? u.Operand : e;
+                if (inner is ConstantExpression c && c.Value == null) return false;
+                return !e.Type.IsValueType || Nullable.GetUnderlyingType(e.Type) != null;
+            }
+
+            static Expression NotNull(Expression e) => Expression.NotEqual(e, Expression.Constant(null, e.Type));
         }
 
         class Replacer : ExpressionVisitor

@@ -1,0 +1,92 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static Backend.Tests.Api;
+
+namespace Backend.Tests
+{
+    public class GoodsTests
+    {
+        static JToken SaveGoods(string name, int qty = 10)
+        {
+            Assert.True((bool)Ok(Post("api/Goods/SaveGoods", new
+            {
+                goodsModel = new { goodsname = name, goodsprc = 12.5m, goodsqty = qty, goodsunit = "pcs" },
+                goodsDetailModel = new { opertype = 0, operqty = qty, operremark = "in" },
+                ImgModels = new[] { new { imgurl = "/Uploads/Images/" + name + ".png" } }
+            })));
+            return Ok(Post("api/Goods/GetGoods", new { goodsModel = new { goodsname = name } })).Single();
+        }
+
+        [Fact]
+        public void SaveGoods_then_GetGoods_gives_the_goods_with_details_and_images()
+        {
+            string name = Code();
+            var goods = SaveGoods(name);
+            Assert.Equal(12.5m, (decimal)goods["goodsprc"]);
+            Assert.Equal(10, (int)goods["goodsDetailModel"].Single()["operqty"]);
+            Assert.Contains(goods["imgModels"], i => (int)i["imgtype"] == 20 && (string)i["imgurl"] == "/Uploads/Images/" + name + ".png");
+        }
+
+        [Fact]
+        public void GetGoodsPage_pages_with_the_total()
+        {
+            string name = Code();
+            SaveGoods(name);
+            var page = Post("api/Goods/GetGoodsPage", new { goodsModel = new { goodsname = name }, PageIndex = 1, PageCount = 10 });
+            Assert.Equal(name, (string)Ok(page).Single()["goodsname"]);
+            Assert.Equal(1, (int)page["Total"]);
+
+            var all = Post("api/Goods/GetGoodsPage", new { PageIndex = 1, PageCount = 1 });
+            Assert.Single(Ok(all));
+            Assert.True((int)all["Total"] > 1);
+        }
+
+        [Fact]
+        public void UpdateGoods_adds_and_takes_quantity_and_refuses_another_opertype()
+        {
+            string name = Code();
+            int id = (int)SaveGoods(name)["id"];
+            JToken Update(int opertype, int qty) => Ok(Post("api/Goods/UpdateGoods", new
+            {
+                goodsModel = new { id, goodsname = name, goodsqty = qty },
+                goodsDetailModel = new { opertype, operqty = 5 }
+            }));
+            int Qty() => (int)Ok(Post("api/Goods/GetGoods", new { goodsModel = new { id } })).Single()["goodsqty"];
+
+            Assert.True((bool)Update(1, 10));
+            Assert.Equal(15, Qty());
+            Assert.True((bool)Update(2, 15));
+            Assert.Equal(10, Qty());
+            Assert.False((bool)Update(4, 10));
+            Assert.Equal(10, Qty());
+        }
+
+        [Fact]
+        public void DelGoods_hides_the_goods_and_refuses_isdel_other_than_1()
+        {
+            string name = Code();
+            int id = (int)SaveGoods(name)["id"];
+            Assert.False((bool)Ok(Post("api/Goods/DelGoods", new { goodsModel = new { id, isdel = 0 } })));
+            Assert.True((bool)Ok(Post("api/Goods/DelGoods", new { goodsModel = new { id, isdel = 1 } })));
+            Assert.Empty(Ok(Post("api/Goods/GetGoods", new { goodsModel = new { id } })));
+        }
+
+        [Fact]
+        public void Classes_come_back_in_classsort_order_and_are_updated_and_deleted()
+        {
+            string name = Code();
+            Ok(Post("api/Goods/SaveClass", new { classModel = new { classname = name + "b", classsort = 2 } }));
+            Ok(Post("api/Goods/SaveClass", new { classModel = new { classname = name + "a", classsort = 1 } }));
+            JToken[] Mine() => Ok(Post("api/Goods/GetClass", new { })).Where(c => ((string)c["classname"]).StartsWith(name)).ToArray();
+            Assert.Equal(new[] { name + "a", name + "b" }, Mine().Select(c => (string)c["classname"]));
+
+            int id = (int)Mine()[0]["id"];
+            Assert.True((bool)Ok(Post("api/Goods/UpdateClass", new { classModel = new { id, classname = name + "c", classsort = 3 } })));
+            Assert.Equal(new[] { name + "b", name + "c" }, Mine().Select(c => (string)c["classname"]));
+
+            Assert.True((bool)Ok(Post("api/Goods/DelClass", new { classModel = new { id } })));
+            Assert.Equal(new[] { name + "b" }, Mine().Select(c => (string)c["classname"]));
+        }
+    }
+}
