@@ -33,6 +33,7 @@ namespace Backend.Tests
         {
             string name = Code();
             SaveGoods(name);
+            SaveGoods(Code());
             var page = Post("api/Goods/GetGoodsPage", new { goodsModel = new { goodsname = name }, PageIndex = 1, PageCount = 10 });
             Assert.Equal(name, (string)Ok(page).Single()["goodsname"]);
             Assert.Equal(1, (int)page["Total"]);

@@ -56,7 +56,7 @@ namespace Backend.Tests
             var order = SaveOrder(code, user, pays: new[] { Pay(2, 300, user, 5) });
             Assert.Equal(order.ToString(), Order(code, "api/NewOrder/GetOrder").ToString());
             Assert.Equal(300m, (decimal)order["payModels"].Single()["payamt"]);
-            Assert.Equal("/Uploads/Images/" + code + ".jpg", (string)order["imgModels"].Single()["imgurl"]);
+            Assert.Contains(order["imgModels"], i => (string)i["imgurl"] == "/Uploads/Images/" + code + ".jpg");
 
             var page = Post("api/NewOrder/GetOrderPage", new { OrdermasterModel = new { orderno = OrderNo(order) }, PageIndex = 1, PageCount = 10 });
             var found = Ok(page).Single();

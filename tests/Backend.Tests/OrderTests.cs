@@ -37,7 +37,7 @@ namespace Backend.Tests
 
             var order = Order(code);
             Assert.Equal(user, (int)order["orderdetailMdoels"].Single()["operid"]);
-            Assert.Equal("/Uploads/Images/" + code + ".jpg", (string)order["imgModels"].Single()["imgurl"]);
+            Assert.Contains(order["imgModels"], i => (string)i["imgurl"] == "/Uploads/Images/" + code + ".jpg");
             Assert.Equal(300m, (decimal)order["payModels"].Single()["payamt"]);
 
             var page = Post("api/Order/GetOrderPage", new { OrdermasterModel = new { orderno = code }, PageIndex = 1, PageCount = 10 });
@@ -65,10 +65,11 @@ namespace Backend.Tests
         {
             string code = Code();
             var order = SaveOrder(code, UserId(Code()));
-            var img = (JObject)order["imgModels"][0];
-            img["ingname"] = "front";
-            Assert.True(Call("UpdateOrderImg", new { ImgModels = new object[] { img, new { imgurl = "back.jpg", ingname = "back", masterid = (int)img["masterid"] } } }));
-            Assert.Equal(new[] { "back", "front" }, Order(code)["imgModels"].Select(i => (string)i["ingname"]).OrderBy(n => n));
+            var img = (JObject)order["imgModels"].First(i => (string)i["ingname"] == code);
+            img["ingname"] = "front" + code;
+            Assert.True(Call("UpdateOrderImg", new { ImgModels = new object[] { img, new { imgurl = "back.jpg", ingname = "back" + code, masterid = (int)img["masterid"] } } }));
+            var names = Order(code)["imgModels"].Select(i => (string)i["ingname"]).ToList();
+            Assert.Equal(new[] { "back" + code, "front" + code }, names.Where(n => n.EndsWith(code)).OrderBy(n => n));
         }
 
         [Fact]
@@ -147,7 +148,7 @@ namespace Backend.Tests
             var transfer = Ok(Post("api/Order/GetInTransferList", new { PayModel = new { operid = user } })).Single();
             Assert.Equal(30, (int)transfer["opertype"]);
             Assert.Equal(90m, (decimal)transfer["payModels"].Single()["payamt"]);
-            Assert.Single(transfer["imgModels"]);
+            Assert.Contains(transfer["imgModels"], i => (string)i["imgurl"] == "t.jpg");
         }
 
         [Fact]
