@@ -28,8 +28,8 @@ namespace SqlSugar
 
         public TSelf IgnoreColumns(Expression<Func<T, object>> columns) => IgnoreColumns(Lambda.Names(columns).ToArray());
 
-        internal int Execute(string sql, IEnumerable<PropertyInfo> columns, T entity) =>
-            Client.Run(sql, columns.Select(c => new SugarParameter("@" + c.Name, c.GetValue(entity))), command => command.ExecuteNonQuery());
+        internal int Execute(string sql, IEnumerable<PropertyInfo> columns, T entity, Func<MySqlConnector.MySqlCommand, int> work = null) =>
+            Client.Run(sql, columns.Select(c => new SugarParameter("@" + c.Name, c.GetValue(entity))), work ?? (command => command.ExecuteNonQuery()));
 
         internal int Execute(string sql, T entity) => Execute(sql, new[] { Info.Key }, entity);
 
@@ -40,26 +40,24 @@ namespace SqlSugar
     {
         internal Insertable(SqlSugarClient client, List<T> entities) : base(client, entities) { }
 
-        List<PropertyInfo> Columns => Info.Columns.Where(c => !Info.NotInserted.Contains(c.Name) && !Ignored.Contains(c.Name)).ToList();
-
-        string Sql => "INSERT INTO `" + Info.Table + "` (" + string.Join(", ", Columns.Select(c => "`" + c.Name + "`")) +
-            ") VALUES (" + string.Join(", ", Columns.Select(c => "@" + c.Name)) + ")";
+        /// <summary>Runs the INSERT for each entity; the results of work, one per row.</summary>
+        List<int> Insert(Func<MySqlConnector.MySqlCommand, int> work = null)
+        {
+            var columns = Info.Columns.Where(c => !Info.NotInserted.Contains(c.Name) && !Ignored.Contains(c.Name)).ToList();
+            var sql = "INSERT INTO `" + Info.Table + "` (" + string.Join(", ", columns.Select(c => "`" + c.Name + "`")) +
+                ") VALUES (" + string.Join(", ", columns.Select(c => "@" + c.Name)) + ")";
+            return Entities.Select(e => Execute(sql, columns, e, work)).ToList();
+        }
 
         /// <summary>The rows written; an empty list writes nothing.</summary>
-        public int ExecuteCommand() => Entities.Sum(e => Execute(Sql, Columns, e));
+        public int ExecuteCommand() => Insert().Sum();
 
         /// <summary>The new id of the (last) row written.</summary>
-        public int ExecuteReturnIdentity()
+        public int ExecuteReturnIdentity() => Insert(command =>
         {
-            int id = 0;
-            foreach (var e in Entities)
-                id = Client.Run(Sql, Columns.Select(c => new SugarParameter("@" + c.Name, c.GetValue(e))), command =>
-                {
-                    command.ExecuteNonQuery();
-                    return (int)command.LastInsertedId;
-                });
-            return id;
-        }
+            command.ExecuteNonQuery();
+            return (int)command.LastInsertedId;
+        }).LastOrDefault();
     }
 
     public class Updateable<T> : Writer<T, Updateable<T>>
