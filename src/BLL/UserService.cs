@@ -57,7 +57,7 @@ namespace pelnoLio.BLL
         /// <returns></returns>
         public List<UserModel> GetUserModelsByRole(UserModel userModel)
         {
-            return db.Queryable<UserModel>().Where(u => u.roleid == userModel.roleid).ToList();
+            return db.Queryable<UserModel>().Where(u => u.roleid == userModel.roleid && u.isdel != (int)IsDel.Delete).ToList();
         }
 
         /// <summary>

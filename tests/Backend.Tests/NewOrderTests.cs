@@ -58,11 +58,14 @@ namespace Backend.Tests
             Assert.Equal(300m, (decimal)order["payModels"].Single()["payamt"]);
             Assert.Contains(order["imgModels"], i => (string)i["imgurl"] == "/Uploads/Images/" + code + ".jpg");
 
+            int id = (int)order["id"];
+            Assert.True((bool)Ok(Post("api/NewOrder/SaveCheck", new { OrdermasterModel = new { id, odertype = 6 }, OrderdetailMdoel = new { masterid = id, orderno = OrderNo(order) }, ImgModels = new object[0] })));
             var page = Post("api/NewOrder/GetOrderPage", new { OrdermasterModel = new { orderno = OrderNo(order) }, PageIndex = 1, PageCount = 10 });
             var found = Ok(page).Single();
             Assert.Equal(1, (int)page["Total"]);
             Assert.Equal(code, (string)found["watchescode"]);
-            Assert.Equal(user, (int)found["orderdetailMdoels"].Single()["operid"]);
+            Assert.Equal(2, found["orderdetailMdoels"].Count());
+            Assert.Contains(found["orderdetailMdoels"], d => (int)d["operid"] == user);
         }
 
         [Fact]

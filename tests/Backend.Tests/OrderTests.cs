@@ -131,7 +131,9 @@ namespace Backend.Tests
         public void GetReportBillDetailApiModels_lists_each_payment_named_by_its_order()
         {
             var l = Ledger();
-            var rows = Ok(Post("api/Order/GetReportBillDetailApiModels", new { branchid = l.branch }));
+            var answer = Post("api/Order/GetReportBillDetailApiModels", new { branchid = l.branch });
+            var rows = Ok(answer);
+            Assert.Equal(3, (int)answer["Total"]);
             Assert.Equal(new[] { 50m, 100m, 300m }, rows.Select(r => (decimal)r["amt"]).OrderBy(a => a));
             var income = rows.Single(r => (decimal)r["amt"] == 300m);
             Assert.Equal("回收收款 RolexSubmariner（" + l.code + "） 【" + l.branchName + "】", (string)income["ordername"]);

@@ -54,6 +54,7 @@ namespace Backend.Tests
             Assert.DoesNotContain(Ok(Get("api/User/GetBranchList")), b => (int)b["id"] == branch);
             Assert.DoesNotContain(Ok(Get("api/User/GetRoleList")), r => (int)r["id"] == role);
             Assert.DoesNotContain(Ok(Get("api/User/GetUserList")), u => (int)u["id"] == user);
+            Assert.Empty(Ok(Post("api/User/GetUserByRoleList", new { roleid = role })));
             Assert.Equal(400, (int)Post("api/User/Login", new { account = name, password = "pw" })["Code"]);
         }
 

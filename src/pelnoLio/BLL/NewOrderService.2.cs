@@ -50,6 +50,7 @@ namespace pelnoLio.BLL
                 .WhereIF(OrdermasterModel != null && !string.IsNullOrWhiteSpace(OrdermasterModel.orderno), o => o.orderno == OrdermasterModel.orderno)
                 .WhereIF(OrdermasterModel != null && OrdermasterModel.odertype != 0, o => o.odertype == OrdermasterModel.odertype)
                 .OrderByDescending(o => o.updatetime)
+                .Select((o, od) => o).Distinct()
                 .ToPageList(currentPage, pageSize, ref totalCount);
 
             var masterIds = result.Select(x => x.id).ToList();

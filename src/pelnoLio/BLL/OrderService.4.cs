@@ -126,6 +126,7 @@ LEFT JOIN branchmodel bm ON bm.id = pm.branchId
                         paytype = new List<int> { 1, 3, 9, 11 }.Contains(d.paytype) ? 1 : 0
                     };
                 }).ToList();
+                totalCount = list.Count;
             }
             catch (Exception x)
             {
