@@ -14,7 +14,7 @@ namespace pelnoLio.BLL
             int pageIndex = 1;    // 默认第一页
             int pageSize = 10;    // 默认10行
             totalCount = 0;
-            OrdermasterModel ordermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+            OrdermasterModel ordermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel)) ?? new OrdermasterModel();
             List<ImgModel> imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
             int intValue = 0;
             int n1;

@@ -24,9 +24,13 @@ namespace pelnoLio.BLL
                 List<PayModel> payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModel));
                 OrderdetailMdoel.opertype = 30;
                 payModels = payModels.Where(p => p.paytype == 31 || p.paytype == 30)?.ToList();
+                db.BeginTran();
+                if (OrderdetailMdoel.id == 0)
+                    OrderdetailMdoel.id = db.Insertable(OrderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
+                else
+                    db.Updateable(OrderdetailMdoel).UpdateColumns(it => new { it.opertype }).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                 payModels.ForEach(m => { m.masterid = OrderdetailMdoel.id; });
                 imgModels.ForEach(m => { m.masterid = OrderdetailMdoel.id; });
-                db.BeginTran();
                 var payStorage = db.Storageable(payModels).ToStorage();
                 payStorage.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                 payStorage.AsUpdateable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();

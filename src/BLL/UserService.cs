@@ -168,7 +168,7 @@ namespace pelnoLio.BLL
                 catch (Exception ex)
                 {
                     db.RollbackTran();
-                    throw ex;
+                    throw;
                 }
 
                 return true;

@@ -526,7 +526,7 @@ namespace pelnoLio.Controllers
                         }
 
                     }
-                    od = item.orderdetailMdoels.Where(o => o.orderno == item.sellorderno && o.opertype == 5).FirstOrDefault();
+                    od = item.orderdetailMdoels.Where(o => o.orderno == item.sellorderno && (o.opertype == 5 || o.opertype == 15)).FirstOrDefault();
                     if (od!=null)
                     {
                         if (od.opertype == 5 || od.opertype == 15)

@@ -21,16 +21,17 @@ namespace Backend.Tests
         public void GetOrderOperBonus_splits_the_profit_by_role()
         {
             string code = Code();
-            int recoverer = UserId(Code()), helper = UserId(Code()), toker = UserId(Code());
+            int recoverer = UserId(Code()), helper = UserId(Code()), toker = UserId(Code()), toker2 = UserId(Code());
             string orderno = (string)SaveOrder(code, recoverer, orderamt: 1000, sellamt: 1500, pays: new[] { Pay(6, 20, recoverer) },
-                cooperate: new[] { helper }, toker: new[] { toker })["orderno"];
+                cooperate: new[] { helper }, toker: new[] { toker, toker2 })["orderno"];
 
             var split = Ok(Get("api/Bonus/GetOrderOperBonus?orderno=" + orderno));
             Assert.Equal(new[] { 480m, 20m, 422.4m }, new[] { "profit", "otheramt", "profitresult" }.Select(k => (decimal)split["bonusmasterModel"][k]));
             var shares = split["bonusdetailModels"].ToDictionary(d => (int)d["operid"], d => ((string)d["bonusrole"], (decimal)d["amt"]));
             Assert.Equal(("回收人", 12m), shares[recoverer]);
             Assert.Equal(("回收协同人", 12m), shares[helper]);
-            Assert.Equal(("回收拓客员", 9.6m), shares[toker]);
+            Assert.Equal(("回收拓客员", 4.8m), shares[toker]);
+            Assert.Equal(("回收拓客员", 4.8m), shares[toker2]);
             Assert.Equal(JTokenType.Null, Get("api/Bonus/GetOrderOperBonus?orderno=none" + code)["Result"].Type);
         }
 

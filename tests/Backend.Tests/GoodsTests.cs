@@ -26,6 +26,9 @@ namespace Backend.Tests
             Assert.Equal(12.5m, (decimal)goods["goodsprc"]);
             Assert.Equal(10, (int)goods["goodsDetailModel"].Single()["operqty"]);
             Assert.Contains(goods["imgModels"], i => (int)i["imgtype"] == 20 && (string)i["imgurl"] == "/Uploads/Images/" + name + ".png");
+
+            Assert.True((bool)Ok(Post("api/Goods/SaveGoods", new { goodsModel = new { goodsname = name + "b" }, goodsDetailModel = new { } })));
+            Assert.Single(Ok(Post("api/Goods/GetGoods", new { goodsModel = new { goodsname = name + "b" } })));
         }
 
         [Fact]
@@ -44,20 +47,27 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void UpdateGoods_adds_and_takes_quantity_and_refuses_another_opertype()
+        public void UpdateGoods_adds_and_takes_the_stored_quantity_replaces_its_images_and_refuses_another_opertype()
         {
             string name = Code();
             int id = (int)SaveGoods(name)["id"];
             JToken Update(int opertype, int qty) => Ok(Post("api/Goods/UpdateGoods", new
             {
                 goodsModel = new { id, goodsname = name, goodsqty = qty },
-                goodsDetailModel = new { opertype, operqty = 5 }
+                goodsDetailModel = new { opertype, operqty = 5 },
+                ImgModels = new[] { new { imgurl = "new" + opertype + ".png", masterid = id, imgtype = 20 } }
             }));
-            int Qty() => (int)Ok(Post("api/Goods/GetGoods", new { goodsModel = new { id } })).Single()["goodsqty"];
+            JToken Goods() => Ok(Post("api/Goods/GetGoods", new { goodsModel = new { id } })).Single();
+            int Qty() => (int)Goods()["goodsqty"];
+            Assert.True((bool)Ok(Post("api/Order/UpdateOrderImg", new { ImgModels = new[] { new { imgurl = "order.jpg", masterid = id, imgtype = 1 } } })));
 
-            Assert.True((bool)Update(1, 10));
+            Assert.True((bool)Update(1, 0));
             Assert.Equal(15, Qty());
-            Assert.True((bool)Update(2, 15));
+            var urls = Goods()["imgModels"].Select(i => (string)i["imgurl"]).ToList();
+            Assert.DoesNotContain("/Uploads/Images/" + name + ".png", urls);
+            Assert.Contains("new1.png", urls);
+            Assert.Contains("order.jpg", urls);
+            Assert.True((bool)Update(2, 0));
             Assert.Equal(10, Qty());
             Assert.False((bool)Update(4, 10));
             Assert.Equal(10, Qty());

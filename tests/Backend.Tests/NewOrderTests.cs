@@ -19,6 +19,25 @@ namespace Backend.Tests
             string today = DateTime.Now.ToString("yyMMdd");
             Assert.Matches("^" + today + "[0-9]{3}$", first);
             Assert.Equal(int.Parse(first.Substring(6)) + 1, int.Parse(second.Substring(6)));
+            string sale = (string)SaveOrder(Code(), user, odertype: 5)["sellorderno"];
+            Assert.Equal(int.Parse(second.Substring(6)) + 1, int.Parse(sale.Substring(6)));
+        }
+
+        [Fact]
+        public void SaveOrder_and_SaveOrderNewDou_store_the_summary_payments_once_for_several_watches()
+        {
+            foreach (var path in new[] { "api/NewOrder/SaveOrder", "api/NewOrder/SaveOrderNewDou" })
+            {
+                string first = Code(), second = Code();
+                int user = UserId(Code());
+                var body = JObject.FromObject(OrderBody(first, user));
+                var watch = body["watchesList"][0].DeepClone();
+                watch["ordermasterModel"]["watchescode"] = second;
+                ((JArray)body["watchesList"]).Add(watch);
+                body["PayModels"] = JArray.FromObject(new[] { Pay(2, 100, user) });
+                Assert.True((bool)Ok(Post(path, body)));
+                Assert.Equal(1, Order(first)["payModels"].Count() + Order(second)["payModels"].Count());
+            }
         }
 
         [Fact]
@@ -77,6 +96,7 @@ namespace Backend.Tests
             Assert.Equal(code, (string)Ok(page).Single()["watchescode"]);
             Assert.Equal(1, (int)page["Total"]);
             Assert.Empty(Ok(Post("api/NewOrder/GetWatchsPage", new { OrdermasterModel = new { watchescode = code } })));
+            Assert.All(Ok(Post("api/NewOrder/GetWatchsPage", new { PageIndex = 1 })), w => Assert.Equal(4, (int)w["odertype"]));
         }
 
         [Fact]
@@ -131,10 +151,12 @@ namespace Backend.Tests
             Assert.DoesNotContain(other, told);
 
             Assert.False((bool)Ok(Post("api/NewOrder/SaveChange", new { OrdermasterModel = new { id = 1 }, OrderdetailMdoel = new { opertype = 5 }, ImgModels = new object[0], PayModels = new object[0] })));
+            Assert.True((bool)Ok(Post("api/NewOrder/SaveChange", new { OrdermasterModel = new { id = (int)order["id"] }, OrderdetailMdoel = new { opertype = 9 }, ImgModels = new object[0], PayModels = new object[0] })));
+            Assert.Equal(9, (int)Order(code)["odertype"]);
         }
 
         [Fact]
-        public void SaverRefund_refusal_sets_the_order_back_to_recovery()
+        public void SaverRefund_keeps_the_refunds_images_and_payments_and_a_refusal_sets_the_order_back_to_recovery()
         {
             string code = Code();
             var order = SaveOrder(code, UserId(Code()), odertype: 5);
@@ -142,10 +164,14 @@ namespace Backend.Tests
             {
                 OrdermasterModel = new { id = (int)order["id"], odertype = 5 },
                 OrderdetailMdoel = new { opertype, orderno = (string)order["sellorderno"] },
-                ImgModels = new object[0],
-                PayModels = new object[0]
+                ImgModels = new[] { new { imgurl = "refund" + code + ".jpg" } },
+                PayModels = new[] { Pay(9, 30, 0) }
             };
             Assert.False((bool)Ok(Post("api/NewOrder/SaverRefund", Body(7))));
+            Assert.True((bool)Ok(Post("api/NewOrder/SaverRefund", Body(9))));
+            order = Order(code);
+            Assert.Contains(order["imgModels"], i => (string)i["imgurl"] == "refund" + code + ".jpg");
+            Assert.Equal(30m, (decimal)order["payModels"].Single()["payamt"]);
             Assert.True((bool)Ok(Post("api/NewOrder/SaverRefund", Body(13))));
             Assert.Equal(1, (int)Order(code)["odertype"]);
         }

@@ -154,11 +154,11 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void SaveInTransfer_adds_payments_to_a_transfer()
+        public void SaveInTransfer_saves_a_transfer_and_adds_payments_to_it()
         {
             string code = Code();
             int user = UserId(code);
-            Call("InTransfer", new { OrderdetailMdoel = new { operid = user, orderno = code }, ImgModels = new object[0], PayModel = new[] { Pay(30, 90, user) } });
+            Assert.True(Call("SaveInTransfer", new { OrderdetailMdoel = new { operid = user, orderno = code }, ImgModels = new object[0], PayModel = new[] { Pay(30, 90, user) } }));
             int id = (int)Ok(Post("api/Order/GetInTransferList", new { PayModel = new { operid = user } })).Single()["id"];
 
             Assert.True(Call("SaveInTransfer", new { OrderdetailMdoel = new { id }, ImgModels = new object[0], PayModel = new[] { Pay(31, 40, user), Pay(2, 5, user) } }));
@@ -200,7 +200,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void SaveSell_saves_a_sale_per_goods_and_refuses_no_goods()
+        public void SaveSell_saves_a_sale_per_goods_all_or_none_and_refuses_no_goods()
         {
             string code = Code();
             object Body(object[] goods) => new
@@ -211,11 +211,14 @@ namespace Backend.Tests
                 ImgModels = new object[0],
                 PayModels = new[] { Pay(4, 25, 1) }
             };
+            var ring = new { goodsname = "ring", goodsunit = "new", goodsprc = 10m, goodamt = 25m };
             Assert.False(Call("SaveSell", Body(new object[0])));
-            Assert.True(Call("SaveSell", Body(new object[] { new { goodsname = "ring", goodsunit = "new", goodsprc = 10m, goodamt = 25m } })));
+            Assert.False(Call("SaveSell", Body(new object[] { ring, new { goodsname = "chain", goodsunit = "new", goodsprc = 1e17m, goodamt = 1m } })));
+            Assert.Empty(Ok(Post("api/Order/GetOrder", new { OrdermasterModel = new { orderno = code } })));
+            Assert.True(Call("SaveSell", Body(new object[] { ring })));
 
             var sale = Order(code);
-            Assert.Equal(new object[] { "ring", 10, 25m }, new object[] { (string)sale["watchesbrand"], (int)sale["odertype"], (decimal)sale["sellamt"] });
+            Assert.Equal(new object[] { "ring", 10, 25m, code }, new object[] { (string)sale["watchesbrand"], (int)sale["odertype"], (decimal)sale["sellamt"], (string)sale["sellorderno"] });
             Assert.Equal(15, (int)sale["orderdetailMdoels"].Single()["opertype"]);
         }
 
@@ -249,6 +252,8 @@ namespace Backend.Tests
             Assert.Equal(4, (int)order["odertype"]);
             Assert.Contains(order["payModels"], p => (int)p["branchid"] == 0 && (decimal)p["payamt"] == 10m);
             Assert.Contains(Ok(Get("api/User/GetMsgList")), m => (string)m["other1"] == code && (int)m["operid"] == pricer);
+            Assert.True(Call("SaveChange", Body(9)));
+            Assert.Equal(9, (int)Order(code)["odertype"]);
         }
 
         [Fact]

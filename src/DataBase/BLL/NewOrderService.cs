@@ -28,7 +28,7 @@ namespace pelnoLio.BLL
                 else if (orderdetail.opertype == 3) OrdermasterModel.odertype = 3;//异常订单  未定价
                 else if (orderdetail.opertype == 4) OrdermasterModel.odertype = 4;//保存订单  未定价
                 else if (orderdetail.opertype == 6) OrdermasterModel.odertype = 6;//补价定价  完成定价
-                else if (orderdetail.opertype == 11) OrdermasterModel.odertype = 9;//补价通过
+                else if (orderdetail.opertype == 9) OrdermasterModel.odertype = 9;//补价通过
                 else if (orderdetail.opertype != 12) return false;
                 db.BeginTran();
                 if (orderdetail.opertype != 12)// 12的时候为补价信息

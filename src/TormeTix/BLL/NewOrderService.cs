@@ -31,7 +31,10 @@ namespace pelnoLio.BLL
                 if (orderdetailMdoel.opertype != (int)radtionSet.操作类型.拒绝退款
                     && orderdetailMdoel.opertype != (int)radtionSet.操作类型.退款
                     )
+                {
+                    db.RollbackTran();
                     return false;
+                }
 
                 if (orderdetailMdoel.opertype == (int)radtionSet.操作类型.拒绝退款
                     ) //拒绝退款
@@ -42,10 +45,11 @@ namespace pelnoLio.BLL
                         .IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                 }
 
-                imgModels.ForEach(m => m.masterid = OrdermasterModel.id);
-                 
-                db.Insertable(orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                int detailid = db.Insertable(orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
+                imgModels.ForEach(m => m.masterid = detailid);
+                payModels.ForEach(m => m.masterid = detailid);
                 db.Insertable(imgModels).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                db.Insertable(payModels).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
 
                 db.CommitTran();
                 return true;

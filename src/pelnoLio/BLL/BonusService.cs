@@ -22,7 +22,7 @@ namespace pelnoLio.BLL
         public bool ApprAddBonus(string orderno)
         {
             var result = GetOrderOperBonus(orderno);
-            if (result == null)
+            if (result == null || result is BonusmasterModel)
             {
                 return false;
             }
@@ -156,9 +156,9 @@ namespace pelnoLio.BLL
                         });
                     }
 
-                    if ((recoveryTokerOprs != null ? recoveryTokerOprs.Count() : 0) + (auditTokerOprs != null ? auditTokerOprs.Count() : 0) > 0)
+                    if ((recoveryTokerOprs != null ? recoveryTokerOprs.Sum(t => t.Count) : 0) + (auditTokerOprs != null ? auditTokerOprs.Sum(t => t.Count) : 0) > 0)
                     {
-                        tokerAmt = (sumYj * 0.02M) / ((recoveryTokerOprs != null ? recoveryTokerOprs.Count() : 0) + (auditTokerOprs != null ? auditTokerOprs.Count() : 0));
+                        tokerAmt = (sumYj * 0.02M) / ((recoveryTokerOprs != null ? recoveryTokerOprs.Sum(t => t.Count) : 0) + (auditTokerOprs != null ? auditTokerOprs.Sum(t => t.Count) : 0));
 
                         foreach (var item in recoveryTokerOprs)
                         {

@@ -19,7 +19,7 @@ namespace pelnoLio.BLL
             {
                 GoodsModel goodsModel = SerializeHelper.JsonDeserialize<GoodsModel>(SerializeHelper.JsonSerialize(dy.goodsModel));
                 GoodsDetailModel goodsDetailModel = SerializeHelper.JsonDeserialize<GoodsDetailModel>(SerializeHelper.JsonSerialize(dy.goodsDetailModel));
-                List<ImgModel> ImgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+                List<ImgModel> ImgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels)) ?? new List<ImgModel>();
                 db.BeginTran();
                 int mid = db.Insertable(goodsModel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
                 goodsDetailModel.goodsid = mid;
@@ -50,13 +50,15 @@ namespace pelnoLio.BLL
                 db.BeginTran();
                 if (goodsDetailModel != null && goodsDetailModel.opertype > 0)
                 {
+                    // 出入库按库中现有数量增减
+                    int goodsqty = db.Queryable<GoodsModel>().Where(g => g.id == goodsModel.id).Select(g => g.goodsqty).First();
                     if (goodsDetailModel.opertype == 1)
                     {
-                        goodsModel.goodsqty += goodsDetailModel.operqty.GetValueOrDefault();
+                        goodsModel.goodsqty = goodsqty + goodsDetailModel.operqty.GetValueOrDefault();
                     }
                     else if (goodsDetailModel.opertype == 2)
                     {
-                        goodsModel.goodsqty -= goodsDetailModel.operqty.GetValueOrDefault();
+                        goodsModel.goodsqty = goodsqty - goodsDetailModel.operqty.GetValueOrDefault();
                     }
                     else if (goodsDetailModel.opertype == 3)
                     {
@@ -76,7 +78,7 @@ namespace pelnoLio.BLL
                         .IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                     if (ImgModels != null && ImgModels.Count > 0)
                     {
-                        db.Deleteable<ImgModel>().Where(i => i.masterid == goodsModel.id).ExecuteCommand();
+                        db.Deleteable<ImgModel>().Where(i => i.masterid == goodsModel.id && i.imgtype == 20).ExecuteCommand();
                         db.Insertable(ImgModels).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                     }
                 }

@@ -89,7 +89,7 @@ namespace pelnoLio.BLL
                     }
                     else
                     {
-                        masterid = db.Insertable(item.ordermasterModel).IgnoreColumns("sellorderno", "updatetime", "createtime").ExecuteReturnIdentity();
+                        masterid = db.Insertable(item.ordermasterModel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
                     }
 
                     model.orderdetailMdoel.masterid = masterid;
@@ -133,7 +133,8 @@ namespace pelnoLio.BLL
                     });
                     db.Insertable(item.PayModels).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
 
-                    // 汇总收款信息
+                    // 汇总收款信息（只保存一次，挂在第一块手表的明细上）
+                    if (item != model.watchesList[0]) continue;
                     model.PayModels.ForEach(m =>
                     {
                         m.masterid = mid;
@@ -273,6 +274,8 @@ namespace pelnoLio.BLL
                         });
                         db.Insertable(item.PayModels).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
 
+                        // 汇总收款信息（只保存一次，挂在第一块手表的明细上）
+                        if (item != model.watchesList[0]) continue;
                         model.PayModels.ForEach(m =>
                         {
                             m.masterid = mid;
@@ -328,12 +331,13 @@ namespace pelnoLio.BLL
                 var tempid = db.Queryable<OrdermasterModel>().Where(o => o.orderno.StartsWith(DateTime.Now.ToString("yyMMdd"))).
                         Max(it => it.orderno);
                 if (!string.IsNullOrWhiteSpace(tempid))
-                    tempid = tempid.Substring(tempid.Length - 3);
+                    tempid = (int.Parse(tempid.Substring(tempid.Length - 3)) + 1).ToString("D3");
                 else
                     tempid = "001";
-                var orderno = tempid + DateTime.Now.ToString("yyMMdd") + tempid;
+                var orderno = DateTime.Now.ToString("yyMMdd") + tempid;
                 db.BeginTran();
 
+                model.orderdetailMdoel.orderno = orderno;
                 var mid = db.Insertable(model.orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
 
                 foreach (var item in model.watchesList)
@@ -358,7 +362,7 @@ namespace pelnoLio.BLL
                         item.ordermasterModel.odertype = (int)OperType.OrderType4;
                     }
 
-                    int wid = 0;
+                    int wid = item.ordermasterModel.id;
                     if (item.ordermasterModel.id != 0)
                     {
                         db.Updateable(item.ordermasterModel).IgnoreColumns("updatetime", "createtime").ExecuteCommand();

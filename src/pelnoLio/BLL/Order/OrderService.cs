@@ -19,9 +19,6 @@ namespace pelnoLio.BLL
 
                 BonusService bs = new BonusService();
 
-                if (!bs.ApprAddBonus(order.orderno))
-                    return false;
-
                 db.BeginTran();
 
                 db.Updateable<OrderdetailMdoel>(order)
@@ -31,6 +28,12 @@ namespace pelnoLio.BLL
                     })
                     .IgnoreColumns(new string[] { "updatetime", "createtime" })
                     .ExecuteCommand();
+
+                if (!bs.ApprAddBonus(order.orderno))
+                {
+                    db.RollbackTran();
+                    return false;
+                }
                 db.CommitTran();
 
                 return true;

@@ -38,7 +38,7 @@ namespace pelnoLio.BLL
                 {
                     ordermasterModel.odertype = 6;
                 }
-                else if (orderdetailMdoel.opertype == 11)
+                else if (orderdetailMdoel.opertype == 9)
                 {
                     ordermasterModel.odertype = 9;
                 }

@@ -13,7 +13,7 @@ namespace pelnoLio.BLL
         {
             try
             {
-                var obj = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                var obj = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel)) ?? new OrdermasterModel();
                 var detail = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
                 var goods = SerializeHelper.JsonDeserialize<List<GoodsModel>>(SerializeHelper.JsonSerialize(dy.GoodsModels));
                 List<ImgModel> imgs = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
@@ -48,6 +48,7 @@ namespace pelnoLio.BLL
                     }
                     //循环保存，一次一条
                     int foach = 0;
+                    db.BeginTran();
                     foreach (var goodsItem in goods)
                     {
                         obj.sellorderno = orderno;
@@ -60,9 +61,8 @@ namespace pelnoLio.BLL
                         obj.sellamt = goodsItem.goodamt;
                         detail.orderno = orderno;
                         detail.opertype = 15;    //出售创建时出售
-                        db.BeginTran();
                         //保存主从
-                        int masterid = db.Insertable(obj).IgnoreColumns(new string[] { "sellorderno", "updatetime", "createtime" }).ExecuteReturnIdentity();
+                        int masterid = db.Insertable(obj).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteReturnIdentity();
                         detail.masterid = masterid;
                         //从单
                         int wid = db.Insertable(detail).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteReturnIdentity();
@@ -71,9 +71,9 @@ namespace pelnoLio.BLL
                         //保存照片
                         db.Insertable(imgs).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                         db.Insertable(pays).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
-                        db.CommitTran();
                         foach++;
                     }
+                    db.CommitTran();
                     return true;
                 }
                 return false;
