@@ -69,7 +69,7 @@ namespace Backend.Tests
             img["ingname"] = "front" + code;
             Assert.True(Call("UpdateOrderImg", new { ImgModels = new object[] { img, new { imgurl = "back.jpg", ingname = "back" + code, masterid = (int)img["masterid"] } } }));
             var names = Order(code)["imgModels"].Select(i => (string)i["ingname"]).ToList();
-            Assert.Equal(new[] { "back" + code, "front" + code }, names.Where(n => n.EndsWith(code)).OrderBy(n => n));
+            Assert.Equal(new[] { "back" + code, "front" + code }, names.Where(n => n != null && n.EndsWith(code)).OrderBy(n => n));
         }
 
         [Fact]
