@@ -39,7 +39,7 @@ namespace pelnoLio.BLL
             try
             {
                 //判断是否计算过业绩  计算过直接false  否则进行计算
-                var isInertOrOrderIdsOrderdetails = db.Queryable<BonusmasterModel>().Where(b => b.orderno == orderno && b.isdel != 1).First();
+                var isInertOrOrderIdsOrderdetails = db.Queryable<BonusmasterModel>().Where(b => b.orderno == orderno && b.isdel != (int)IsDel.Delete).First();
                 if (isInertOrOrderIdsOrderdetails != null)
                 {
                     return isInertOrOrderIdsOrderdetails;
@@ -59,22 +59,22 @@ namespace pelnoLio.BLL
                     var pays = db.Queryable<PayModel>().Where(p => orderDetailIds.Contains(p.masterid)).ToList();
 
 
-                    var recoveryOprs = orderdetails.Where(o => o.opertype == 1).Select(o => o.operid);
-                    var auditOprs = orderdetails.Where(o => o.opertype == 5).Select(o => o.operid);
+                    var recoveryOprs = orderdetails.Where(o => o.opertype == (int)OperType.Recovery).Select(o => o.operid);
+                    var auditOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale).Select(o => o.operid);
 
-                    var recoveryTokerOprs = orderdetails.Where(o => o.opertype == 1).Select(o => o.tokeroperidList);
-                    var auditTokerOprs = orderdetails.Where(o => o.opertype == 5).Select(o => o.tokeroperidList);
+                    var recoveryTokerOprs = orderdetails.Where(o => o.opertype == (int)OperType.Recovery).Select(o => o.tokeroperidList);
+                    var auditTokerOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale).Select(o => o.tokeroperidList);
 
 
-                    var visitOprs = orderdetails.Where(o => o.opertype == 5 || o.opertype == 1).Select(o => new
+                    var visitOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale || o.opertype == (int)OperType.Recovery).Select(o => new
                     {
                         o.visitoperid,
                         o.discountamt,
                         o.opertype
                     });
 
-                    var recoveryCooperateOprs = orderdetails.Where(o => o.opertype == 1).Select(o => o.cooperateoperidList);
-                    var auditCooperateOprs = orderdetails.Where(o => o.opertype == 5).Select(o => o.cooperateoperidList);
+                    var recoveryCooperateOprs = orderdetails.Where(o => o.opertype == (int)OperType.Recovery).Select(o => o.cooperateoperidList);
+                    var auditCooperateOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale).Select(o => o.cooperateoperidList);
 
                     decimal? sellamt = ordermasters.Sum(o => o.sellamt);
                     decimal? recamt = ordermasters.Sum(o => o.orderamt);
@@ -193,7 +193,7 @@ namespace pelnoLio.BLL
                     {
                         if (item.visitoperid != 0)
                         {
-                            if (item.opertype == 1)
+                            if (item.opertype == (int)OperType.Recovery)
                             {
                                 bonusdetailModels.Add(new BonusdetailModel()
                                 {
@@ -302,7 +302,7 @@ namespace pelnoLio.BLL
                 BonusmasterModel bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(r.bonusmasterModel));
                 List<BonusdetailModel> bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(r.bonusdetailModel));
 
-                if (bonusmasterModel == null || bonusmasterModel.isdel != 1)
+                if (bonusmasterModel == null || bonusmasterModel.isdel != (int)IsDel.Delete)
                 {
                     Log.Error("删除业绩操作类型错误", null);
                     return false;
@@ -312,10 +312,10 @@ namespace pelnoLio.BLL
                     try
                     {
                         db.BeginTran();
-                        db.Updateable(bonusmasterModel).UpdateColumnsIF(bonusmasterModel != null && bonusmasterModel.isdel == 1, x => x.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+                        db.Updateable(bonusmasterModel).UpdateColumnsIF(bonusmasterModel != null && bonusmasterModel.isdel == (int)IsDel.Delete, x => x.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                         if (bonusdetailModels != null && bonusdetailModels.Count > 0)
                         {
-                            db.Updateable(bonusdetailModels.Where(b => b.isdel == 1).ToList()).UpdateColumnsIF(true, x => x.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+                            db.Updateable(bonusdetailModels.Where(b => b.isdel == (int)IsDel.Delete).ToList()).UpdateColumnsIF(true, x => x.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
 
                         }
                         db.CommitTran();
@@ -356,7 +356,7 @@ namespace pelnoLio.BLL
             pageIndex = int.TryParse((string)r.PageIndex, out i) ? i : 1;
 
             pageSize = int.TryParse((string)r.PageCount, out i) ? i : 10;
-            var list = db.Queryable<BonusmasterModel>().Where(g => g.isdel != 1)
+            var list = db.Queryable<BonusmasterModel>().Where(g => g.isdel != (int)IsDel.Delete)
                 .WhereIF(bonusmasterModel != null && bonusmasterModel.id != 0, g => g.id == bonusmasterModel.id)
                 .WhereIF(bonusmasterModel != null && !string.IsNullOrWhiteSpace(bonusmasterModel.orderno), g => (g.orderno == bonusmasterModel.orderno || g.watchescode == bonusmasterModel.orderno)).OrderByDescending(o => o.updatetime);
 

@@ -101,12 +101,12 @@ namespace pelnoLio.BLL
             {
                 GoodsModel goodsModel = SerializeHelper.JsonDeserialize<GoodsModel>(SerializeHelper.JsonSerialize(dy.goodsModel));
 
-                if (goodsModel != null && goodsModel.isdel == 1)
+                if (goodsModel != null && goodsModel.isdel == (int)IsDel.Delete)
                 {
                     try
                     {
                         db.BeginTran();
-                        db.Updateable(goodsModel).UpdateColumnsIF( goodsModel != null && goodsModel.isdel == 1, g => g.isdel)
+                        db.Updateable(goodsModel).UpdateColumnsIF( goodsModel != null && goodsModel.isdel == (int)IsDel.Delete, g => g.isdel)
                         .IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                         db.CommitTran();
                     }
@@ -141,7 +141,7 @@ namespace pelnoLio.BLL
             int parsed;
             index = int.TryParse((string)dy.PageIndex, out parsed) ? parsed : 1;
             size = int.TryParse((string)dy.PageCount, out parsed) ? parsed : 10;
-            var query = db.Queryable<GoodsModel>().Where(g => g.isdel != 1)
+            var query = db.Queryable<GoodsModel>().Where(g => g.isdel != (int)IsDel.Delete)
                 .WhereIF(goodsModel != null && goodsModel.id!=0, g => g.id == goodsModel.id)
                 .WhereIF(goodsModel != null && !string.IsNullOrWhiteSpace(goodsModel.goodsname), g => g.goodsname == goodsModel.goodsname)
                 .OrderByDescending(o => o.updatetime);
@@ -151,7 +151,7 @@ namespace pelnoLio.BLL
             .Queryable<GoodsDetailModel>().Where(p => goodsIds.Contains(p.goodsid)).ToList()
             .GroupBy(p => p.goodsid).ToDictionary(g => g.Key, g => g.ToList());
             var imgModels = db
-            .Queryable<ImgModel>().Where(p => goodsIds.Contains(p.masterid)).Where(p=>p.isdel!=1).ToList()
+            .Queryable<ImgModel>().Where(p => goodsIds.Contains(p.masterid)).Where(p=>p.isdel != (int)IsDel.Delete).ToList()
             .GroupBy(p => p.masterid).ToDictionary(g => g.Key, g => g.ToList());
             var dynamicGoodsModels = goodsModels.Select(m => new GoodsApiModel { id = m.id, goodsname = m.goodsname, goodsprc = m.goodsprc, goodsqty = m.goodsqty, goodsunit = m.goodsunit,
                 goodsremark = m.goodsremark, goodsimgurl = m.goodsimgurl, other1 = m.other1, other2 = m.other2, other3 = m.other3, classid=m.classid,

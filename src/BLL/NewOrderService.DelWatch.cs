@@ -11,7 +11,7 @@ namespace pelnoLio.BLL
             try
             {
                 OrdermasterModel dyobj = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
-                if (dyobj == null || dyobj.isdel != 1)
+                if (dyobj == null || dyobj.isdel != (int)IsDel.Delete)
                 {
                     Log.Error($"删除手表操作类型错误");
                     return false;
@@ -19,7 +19,7 @@ namespace pelnoLio.BLL
                 try
                 {
                     db.BeginTran();
-                    db.Updateable<OrdermasterModel>(dyobj).UpdateColumnsIF(dyobj != null && dyobj.isdel == 1, c => c.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+                    db.Updateable<OrdermasterModel>(dyobj).UpdateColumnsIF(dyobj != null && dyobj.isdel == (int)IsDel.Delete, c => c.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                     db.CommitTran();
                 }
                 catch (Exception ex)

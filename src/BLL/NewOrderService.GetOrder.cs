@@ -46,7 +46,7 @@ namespace pelnoLio.BLL
 
             List<OrdermasterModel> result = db.Queryable<OrdermasterModel>()
                 .LeftJoin<OrderdetailMdoel>((o, od) => od.orderno == o.orderno || od.orderno == o.sellorderno || od.masterid == o.id)
-                .Where(o => o.isdel != 1)
+                .Where(o => o.isdel != (int)IsDel.Delete)
                 .WhereIF(OrdermasterModel != null && !string.IsNullOrWhiteSpace(OrdermasterModel.orderno), o => o.orderno == OrdermasterModel.orderno)
                 .WhereIF(OrdermasterModel != null && OrdermasterModel.odertype != 0, o => o.odertype == OrdermasterModel.odertype)
                 .OrderByDescending(o => o.updatetime)
@@ -64,14 +64,14 @@ namespace pelnoLio.BLL
 
             var imgModelsDict = db.Queryable<ImgModel>()
                                   .Where(p => masterIds.Contains(p.masterid))
-                                  .Where(p => p.isdel != 1)
+                                  .Where(p => p.isdel != (int)IsDel.Delete)
                                   .ToList()
                                   .GroupBy(p => p.masterid)
                                   .ToDictionary(g => g.Key, g => g.ToList());
 
             var payModelsDict = db.Queryable<PayModel>()
                                   .Where(p => masterIds.Contains(p.masterid))
-                                  .Where(p => p.isdel != 1)
+                                  .Where(p => p.isdel != (int)IsDel.Delete)
                                   .ToList()
                                   .GroupBy(p => p.masterid)
                                   .ToDictionary(g => g.Key, g => g.ToList());

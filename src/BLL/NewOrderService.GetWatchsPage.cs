@@ -22,9 +22,9 @@ namespace pelnoLio.BLL
             n1 = int.TryParse((string)dy.PageIndex, out intValue) ? intValue : pageIndex;
             n2 = int.TryParse((string)dy.PageCount, out intValue) ? intValue : pageSize;
             if (ordermasterModel.odertype == 0)
-                ordermasterModel.odertype = 4;
+                ordermasterModel.odertype = (int)OperType.Pricing;
             List<OrdermasterModel> list = db.Queryable<OrdermasterModel>()
-                .Where(o => o.isdel != 1) // 只查询未删除的
+                .Where(o => o.isdel != (int)IsDel.Delete) // 只查询未删除的
                     .WhereIF(ordermasterModel != null && !string.IsNullOrWhiteSpace(ordermasterModel.watchescode), o => o.watchescode == ordermasterModel.watchescode)
                     .WhereIF(ordermasterModel.odertype != 0, o => o.odertype == ordermasterModel.odertype)
                     .WhereIF(!string.IsNullOrWhiteSpace(ordermasterModel.orderno), o => o.orderno == ordermasterModel.orderno || o.sellorderno == ordermasterModel.orderno)
@@ -33,7 +33,7 @@ namespace pelnoLio.BLL
             var masterIds = list.Select(x => x.id).ToList();
             var imgModels2 = db.Queryable<ImgModel>()
                 .Where(p => masterIds.Contains(p.masterid))
-                   .Where(p => p.isdel != 1)
+                   .Where(p => p.isdel != (int)IsDel.Delete)
                 .ToList()
                 .GroupBy(p => p.masterid)
                 .ToDictionary(g => g.Key, g => g.ToList());

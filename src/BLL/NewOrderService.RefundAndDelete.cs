@@ -39,7 +39,7 @@ namespace pelnoLio.BLL
                 if (orderdetailMdoel.opertype == (int)radtionSet.操作类型.拒绝退款
                     ) //拒绝退款
                 {
-                    OrdermasterModel.odertype = 1;
+                    OrdermasterModel.odertype = (int)OperType.Recovery;
                     db.Updateable<OrdermasterModel>(OrdermasterModel)
                         .UpdateColumns(it => new { it.odertype })
                         .IgnoreColumns("updatetime", "createtime").ExecuteCommand();
@@ -69,7 +69,7 @@ namespace pelnoLio.BLL
             {
 
                 OrderdetailMdoel orderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
-                if (orderdetailMdoel == null || orderdetailMdoel.isdel != 1)
+                if (orderdetailMdoel == null || orderdetailMdoel.isdel != (int)IsDel.Delete)
                 {
                     Log.Error("删除工单操作类型错误", null);
                     return false;
@@ -78,7 +78,7 @@ namespace pelnoLio.BLL
                 {
                     db.BeginTran();
                     // 修改工单状态
-                    db.Updateable(orderdetailMdoel).UpdateColumnsIF(orderdetailMdoel != null && orderdetailMdoel.isdel == 1, it => it.isdel).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                    db.Updateable(orderdetailMdoel).UpdateColumnsIF(orderdetailMdoel != null && orderdetailMdoel.isdel == (int)IsDel.Delete, it => it.isdel).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                     db.CommitTran();
                 }
                 catch (Exception ep)

@@ -46,7 +46,7 @@ namespace pelnoLio.BLL
                 db.CommitTran();
 
                 //通知给定价员
-                if (OrdermasterModel.odertype == 4)
+                if (OrdermasterModel.odertype == (int)OperType.Pricing)
                 {
                     var query = db.Queryable<UserModel>().LeftJoin<RoleModel>((u, r) => r.id == u.roleid).Where((u, r) => r.rolepower.Contains("2305;")).ToList();
                     foreach (var item in query)

@@ -25,7 +25,7 @@ namespace pelnoLio.BLL
                     Log.Error("手表信息不能为空");
                     return false;
                 }
-                if (model.orderdetailMdoel.opertype != (int)OperType.OrderType1 && model.orderdetailMdoel.opertype != (int)OperType.OrderType5)
+                if (model.orderdetailMdoel.opertype != (int)OperType.Recovery && model.orderdetailMdoel.opertype != (int)OperType.Sale)
                 {
                     Log.Error("工单操作类型错误");
                     return false;
@@ -53,17 +53,17 @@ namespace pelnoLio.BLL
                 foreach (var item in model.watchesList)
                 {
                     //如果是销售，则使用卖单编号
-                    if (item.ordermasterModel.odertype == (int)OperType.OrderType5)
+                    if (item.ordermasterModel.odertype == (int)OperType.Sale)
                     {
                         item.ordermasterModel.sellorderno = orderno_;
-                        model.orderdetailMdoel.opertype = (int)OperType.OrderType5;
+                        model.orderdetailMdoel.opertype = (int)OperType.Sale;
                     }
                     else {
                         item.ordermasterModel.orderno = orderno_;
-                        model.orderdetailMdoel.opertype = (int)OperType.OrderType1;
+                        model.orderdetailMdoel.opertype = (int)OperType.Recovery;
                     }
                     
-                    if (item.ordermasterModel.odertype != (int)OperType.OrderType1 && item.ordermasterModel.odertype != (int)OperType.OrderType5)
+                    if (item.ordermasterModel.odertype != (int)OperType.Recovery && item.ordermasterModel.odertype != (int)OperType.Sale)
                     {
                         Log.Error("手表操作类型错误");
                         db.RollbackTran();
@@ -71,13 +71,13 @@ namespace pelnoLio.BLL
                     }
 
                     // 非销售且预计进门店时，按销售预约处理
-                    if (item.ordermasterModel.odertype != (int)OperType.OrderType5)
+                    if (item.ordermasterModel.odertype != (int)OperType.Sale)
                     {
                         if (item.ordermasterModel.isstore == 1)
                         {
-                            item.ordermasterModel.odertype = (int)OperType.OrderType8;
+                            item.ordermasterModel.odertype = (int)OperType.StoreAppointment;
                             item.ordermasterModel.sellorderno = orderno_;
-                            model.orderdetailMdoel.opertype = (int)OperType.OrderType5;
+                            model.orderdetailMdoel.opertype = (int)OperType.Sale;
                         }
 
                     }
@@ -113,7 +113,7 @@ namespace pelnoLio.BLL
                     item.PayModels.ForEach(m =>
                     {
                         m.masterid = mid;
-                        if (item.ordermasterModel.odertype == (int)OperType.OrderType5 || item.ordermasterModel.odertype == (int)OperType.OrderType8)
+                        if (item.ordermasterModel.odertype == (int)OperType.Sale || item.ordermasterModel.odertype == (int)OperType.StoreAppointment)
                         {
                             m.paytype = m.paytype == (int)PayType1.PayType11 ? (int)PayType2.PayType13 :
                                 m.paytype == (int)PayType1.PayType12 ? (int)PayType2.PayType14 : m.paytype;
@@ -138,7 +138,7 @@ namespace pelnoLio.BLL
                     model.PayModels.ForEach(m =>
                     {
                         m.masterid = mid;
-                        if (item.ordermasterModel.odertype == (int)OperType.OrderType5 || item.ordermasterModel.odertype == (int)OperType.OrderType8)
+                        if (item.ordermasterModel.odertype == (int)OperType.Sale || item.ordermasterModel.odertype == (int)OperType.StoreAppointment)
                         {
                             m.paytype = m.paytype == (int)PayType1.PayType11 ? (int)PayType2.PayType13 :
                                 m.paytype == (int)PayType1.PayType12 ? (int)PayType2.PayType14 : m.paytype;
@@ -323,7 +323,7 @@ namespace pelnoLio.BLL
                     Log.Error("手表信息不能为空");
                     return false;
                 }
-                if (model.orderdetailMdoel.opertype != (int)OperType.OrderType1 && model.orderdetailMdoel.opertype != (int)OperType.OrderType5)
+                if (model.orderdetailMdoel.opertype != (int)OperType.Recovery && model.orderdetailMdoel.opertype != (int)OperType.Sale)
                 {
                     Log.Error("工单操作类型错误");
                     return false;
@@ -342,13 +342,13 @@ namespace pelnoLio.BLL
 
                 foreach (var item in model.watchesList)
                 {
-                    if (item.ordermasterModel.odertype != (int)OperType.OrderType1 && item.ordermasterModel.odertype != (int)OperType.OrderType5)
+                    if (item.ordermasterModel.odertype != (int)OperType.Recovery && item.ordermasterModel.odertype != (int)OperType.Sale)
                     {
                         Log.Error("手表操作类型错误");
                         db.RollbackTran();
                         return false;
                     }
-                    if (item.ordermasterModel.odertype == (int)OperType.OrderType5)
+                    if (item.ordermasterModel.odertype == (int)OperType.Sale)
                     {
                         item.ordermasterModel.sellorderno = orderno;
                     }
@@ -359,7 +359,7 @@ namespace pelnoLio.BLL
 
                     if (item.ordermasterModel.isstore == 1)
                     {
-                        item.ordermasterModel.odertype = (int)OperType.OrderType4;
+                        item.ordermasterModel.odertype = (int)OperType.Pricing;
                     }
 
                     int wid = item.ordermasterModel.id;

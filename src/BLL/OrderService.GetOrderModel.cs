@@ -43,10 +43,10 @@ namespace pelnoLio.BLL
 
             var OrdermasterModels = this.db.Queryable<OrdermasterModel>().Where(expression.ToExpression()).OrderByDescending(o => o.updatetime).ToList();
             var masterIds = OrdermasterModels.Select(x => x.id).ToList();
-            var orderdetailMdoelss = this.db.Queryable<OrderdetailMdoel>().Where(p =>  masterIds.Contains(p.masterid)  && p.isdel != 1).WhereIF(OrdermasterModel != null && OrdermasterModel.operid != 0, p => p.operid == OrdermasterModel.operid).ToList();
+            var orderdetailMdoelss = this.db.Queryable<OrderdetailMdoel>().Where(p =>  masterIds.Contains(p.masterid)  && p.isdel != (int)IsDel.Delete).WhereIF(OrdermasterModel != null && OrdermasterModel.operid != 0, p => p.operid == OrdermasterModel.operid).ToList();
 
             var detailsIds = orderdetailMdoelss.Select(x => x.id ).ToList();
-            var imgModelss = this.db.Queryable<ImgModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != 1 ).ToList();
+            var imgModelss = this.db.Queryable<ImgModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete ).ToList();
 
 
             var orderDetails = orderdetailMdoelss
@@ -59,7 +59,7 @@ namespace pelnoLio.BLL
             var imgModelsDict = imgModelss
                 .GroupBy(p =>p.masterid)
                 .ToDictionary(g => g.Key, g => g.ToList());
-            var payModelss = this.db.Queryable<PayModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != 1).ToList();
+            var payModelss = this.db.Queryable<PayModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete).ToList();
 
 
 

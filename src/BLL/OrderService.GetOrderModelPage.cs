@@ -23,7 +23,7 @@ namespace pelnoLio.BLL
             PageIndex = int.TryParse((string)dy.PageIndex, out pIndex) ? pIndex : 1;
             PageCount = int.TryParse((string)dy.PageCount, out pIndex) ? pIndex : 10;
             var query = db.Queryable<OrdermasterModel>().LeftJoin<OrderdetailMdoel>((o, od) => od.orderno == o.orderno || od.orderno == o.sellorderno || od.masterid == o.id)
-                .Where((o, od) => o.isdel != 1)
+                .Where((o, od) => o.isdel != (int)IsDel.Delete)
                 .WhereIF(OrdermasterModel != null && OrdermasterModel.id > 0, o => o.id == OrdermasterModel.id)
                 .WhereIF(OrdermasterModel != null && OrdermasterModel.operid != 0, (o, od) => od.operid == OrdermasterModel.operid)
                 .WhereIF(OrdermasterModel != null && !string.IsNullOrWhiteSpace(OrdermasterModel.orderno), (o, od) => o.orderno == OrdermasterModel.orderno || o.sellorderno == OrdermasterModel.orderno || o.watchescode == OrdermasterModel.orderno || o.watchestype == OrdermasterModel.orderno)
@@ -42,15 +42,15 @@ namespace pelnoLio.BLL
                     .Distinct().ToPageList(PageIndex, PageCount, ref totalCount);
             }
             var masterIds = ordermasterModels.Select(x => x.id).ToList();
-            var dlist = db.Queryable<OrderdetailMdoel>().Where(p => masterIds.Contains(p.masterid) && p.isdel != 1)
+            var dlist = db.Queryable<OrderdetailMdoel>().Where(p => masterIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete)
                 .WhereIF(OrdermasterModel != null && OrdermasterModel.operid != 0, p => p.operid == OrdermasterModel.operid)
                 .ToList();
             var detailsIds = dlist.Select(x => x.id).ToList();
             var orderDetails = dlist.GroupBy(p => p.masterid)
                         .ToDictionary(g => g.Key, g => g.ToList());
-            var imglist = db.Queryable<ImgModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != 1).ToList()
+            var imglist = db.Queryable<ImgModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete).ToList()
                 .GroupBy(p => p.masterid).ToDictionary(g => g.Key, g => g.ToList());
-            var plist = db.Queryable<PayModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != 1).ToList()
+            var plist = db.Queryable<PayModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete).ToList()
                 .GroupBy(p => p.masterid).ToDictionary(g => g.Key, g => g.ToList());
             return ordermasterModels.Select(m => new OrderApiModel
             {

@@ -69,7 +69,7 @@ namespace pelnoLio.BLL
             // 4. 关联未删除的图片
             var imgModels = db.Queryable<ImgModel>()
                 .Where(i => masterIds.Contains(i.masterid))
-                .Where(i => i.isdel != 1)
+                .Where(i => i.isdel != (int)IsDel.Delete)
                 .ToList()
                 .GroupBy(i => i.masterid)
                 .ToDictionary(g => g.Key, g => g.ToList());

@@ -37,7 +37,7 @@ namespace pelnoLio.BLL
             )
              .WhereIF(branchId > 0, (d, m, u) => u.branchId== branchId) // 添加分支ID条件
              .WhereIF(operid>0, (d, m, u) => d.operid == operid)
-             .Where ((d, m, u) => d.opertype==1 || d.opertype == 5)
+             .Where ((d, m, u) => d.opertype == (int)OperType.Recovery || d.opertype == (int)OperType.Sale)
              .WhereIF(startDate!= default(DateTime), (d, m, u) => d.createtime >= startDate)
                 .WhereIF(endDate != default(DateTime), (d, m, u) => d.createtime <= endDate.AddHours(23).AddMinutes(59).AddSeconds(59));
              if (!isPage)
@@ -62,7 +62,7 @@ namespace pelnoLio.BLL
                 .WhereIF(operid > 0, (d, m, u) => u.id == operid)
                 .WhereIF(startDate != default(DateTime), (d, m, u) => d.createtime >= startDate)
                    .WhereIF(endDate != default(DateTime), (d, m, u) => d.createtime <= endDate.AddHours(23).AddMinutes(59).AddSeconds(59))
-                  .Where((d, m, u) => d.opertype == 1) 
+                  .Where((d, m, u) => d.opertype == (int)OperType.Recovery) 
                   .GroupBy((d, m, u) => new { d.orderno,m.id }) 
                   .Select((d, m, u) => m.orderamt)// 执行查询
                    .ToList()
@@ -74,7 +74,7 @@ namespace pelnoLio.BLL
                 .WhereIF(operid > 0, (d, m, u) => u.id == operid)
                 .WhereIF(startDate != default(DateTime), (d, m, u) => d.createtime >= startDate)
                    .WhereIF(endDate != default(DateTime), (d, m, u) => d.createtime <= endDate.AddHours(23).AddMinutes(59).AddSeconds(59))
-                  .Where((d, m, u) => d.opertype == 5)
+                  .Where((d, m, u) => d.opertype == (int)OperType.Sale)
                   .GroupBy((d, m, u) => new { d.orderno, m.id })
                   .Select((d, m, u) => m.sellamt)// 执行查询
                    .ToList()
@@ -86,7 +86,7 @@ namespace pelnoLio.BLL
            .WhereIF(operid > 0, (d, m, u) => u.id == operid)
            .WhereIF(startDate != default(DateTime), (d, m, u) => d.createtime >= startDate)
               .WhereIF(endDate != default(DateTime), (d, m, u) => d.createtime <= endDate.AddHours(23).AddMinutes(59).AddSeconds(59))
-             .Where((d, m, u) => d.opertype == 4)
+             .Where((d, m, u) => d.opertype == (int)OperType.Pricing)
              .GroupBy((d, m, u) => new { d.orderno, m.id })
                 .Select((d, m, u) => new { FixAmt= m.fixamt })
                .ToList();

@@ -4,6 +4,7 @@ using System.Data.Common;
 using pelnoLio.BLL.Base;
 using pelnoLio.Models;
 using pelnoLio.Utils;
+using pelnoLio.ViewModels.OrderDetail;
 
 namespace pelnoLio.BLL
 {
@@ -19,12 +20,12 @@ namespace pelnoLio.BLL
                 List<ImgModel> g = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
                 db.BeginTran();
                 d.masterid = master.id;
-                if (d.opertype != 13 && d.opertype != 9)
+                if (d.opertype != (int)radtionSet.操作类型.拒绝退款 && d.opertype != (int)radtionSet.操作类型.退款)
                 {
                     db.RollbackTran();
                     return false;
                 }
-                if (d.opertype == 13)
+                if (d.opertype == (int)radtionSet.操作类型.拒绝退款)
                 {
                     db.Updateable(master)
                               .UpdateColumns(it => new { it.odertype })
@@ -62,7 +63,7 @@ namespace pelnoLio.BLL
             try
             {
                 OrdermasterModel order = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
-                if (order == null || order.isdel != 1)
+                if (order == null || order.isdel != (int)IsDel.Delete)
                 {
                     Log.Error("删除工单操作类型错误", null);
                     return false;
@@ -71,7 +72,7 @@ namespace pelnoLio.BLL
                 {
                     db.BeginTran();
                     db.Updateable(order)
-                    .UpdateColumnsIF(order != null && order.isdel == 1, g => g.isdel)
+                    .UpdateColumnsIF(order != null && order.isdel == (int)IsDel.Delete, g => g.isdel)
                     .IgnoreColumns(new string[] { "updatetime", "createtime" })
                     .ExecuteCommand();
                     db.CommitTran();

@@ -75,7 +75,7 @@ namespace pelnoLio.BLL
                 db.Insertable(imgModels).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                 db.Insertable(payModels).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
 
-                if (ordermasterModel.odertype == 4)
+                if (ordermasterModel.odertype == (int)OperType.Pricing)
                 {
                     var dingjiausers = db.Queryable<UserModel>().LeftJoin<RoleModel>((u, r) => r.id == u.roleid).Where((u, r) => r.rolepower.Contains("2305;")).ToList();
                     foreach(var dingjiauser in dingjiausers)

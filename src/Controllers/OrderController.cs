@@ -514,10 +514,10 @@ namespace pelnoLio.Controllers
                     string operName = "";
                     string payOperator = "";
                     
-                    var od = item.orderdetailMdoels.Where(o => o.orderno == item.orderno && o.opertype == 1 ).FirstOrDefault();
+                    var od = item.orderdetailMdoels.Where(o => o.orderno == item.orderno && o.opertype == (int)OperType.Recovery).FirstOrDefault();
                     if (od!=null)
                     {
-                        if (od.opertype == 1)
+                        if (od.opertype == (int)OperType.Recovery)
                         {
                             if (od.operid != 0)
                             {
@@ -526,10 +526,10 @@ namespace pelnoLio.Controllers
                         }
 
                     }
-                    od = item.orderdetailMdoels.Where(o => o.orderno == item.sellorderno && (o.opertype == 5 || o.opertype == 15)).FirstOrDefault();
+                    od = item.orderdetailMdoels.Where(o => o.orderno == item.sellorderno && (o.opertype == (int)OperType.Sale || o.opertype == 15)).FirstOrDefault();
                     if (od!=null)
                     {
-                        if (od.opertype == 5 || od.opertype == 15)
+                        if (od.opertype == (int)OperType.Sale || od.opertype == 15)
                         {
                             if (od.operid!=0)
                             {

@@ -5,10 +5,10 @@ namespace pelnoLio.Models
     /// </summary>
     public enum OperType
     {
-        OrderType1 = 1,
-        OrderType4 = 4,
-        OrderType5 = 5,
-        OrderType8 = 8
+        Recovery = 1,
+        Pricing = 4,
+        Sale = 5,
+        StoreAppointment = 8
     }
 
     public enum PayType1
