@@ -39,10 +39,10 @@ namespace pelnoLio.BLL
             try
             {
                 //判断是否计算过业绩  计算过直接false  否则进行计算
-                var isInertOrOrderIdsOrderdetails = db.Queryable<BonusmasterModel>().Where(b => b.orderno == orderno && b.isdel != (int)IsDel.Delete).First();
-                if (isInertOrOrderIdsOrderdetails != null)
+                var savedBonus = db.Queryable<BonusmasterModel>().Where(b => b.orderno == orderno && b.isdel != (int)IsDel.Delete).First();
+                if (savedBonus != null)
                 {
-                    return isInertOrOrderIdsOrderdetails;
+                    return savedBonus;
                 }
                 else
                 {
@@ -60,10 +60,10 @@ namespace pelnoLio.BLL
 
 
                     var recoveryOprs = orderdetails.Where(o => o.opertype == (int)OperType.Recovery).Select(o => o.operid);
-                    var auditOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale).Select(o => o.operid);
+                    var saleOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale).Select(o => o.operid);
 
                     var recoveryTokerOprs = orderdetails.Where(o => o.opertype == (int)OperType.Recovery).Select(o => o.tokeroperidList);
-                    var auditTokerOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale).Select(o => o.tokeroperidList);
+                    var saleTokerOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale).Select(o => o.tokeroperidList);
 
 
                     var visitOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale || o.opertype == (int)OperType.Recovery).Select(o => new
@@ -74,7 +74,7 @@ namespace pelnoLio.BLL
                     });
 
                     var recoveryCooperateOprs = orderdetails.Where(o => o.opertype == (int)OperType.Recovery).Select(o => o.cooperateoperidList);
-                    var auditCooperateOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale).Select(o => o.cooperateoperidList);
+                    var saleCooperateOprs = orderdetails.Where(o => o.opertype == (int)OperType.Sale).Select(o => o.cooperateoperidList);
 
                     decimal? sellamt = ordermasters.Sum(o => o.sellamt);
                     decimal? recamt = ordermasters.Sum(o => o.orderamt);
@@ -86,8 +86,8 @@ namespace pelnoLio.BLL
                     decimal sumYj = ((decimal)(sellamt - recamt)) - otheryjAmt - (sumdiscountAmt ?? 0);
                     decimal tokerAmt = sumYj * 0.02M;
 
-                    decimal res1 = sumYj / 2 * 0.1M;
-                    decimal res2 = sumYj / 2 * 0.1M;
+                    decimal recoveryShare = sumYj / 2 * 0.1M;
+                    decimal saleShare = sumYj / 2 * 0.1M;
 
                     BonusmasterModel result = new BonusmasterModel()
                     {
@@ -97,21 +97,21 @@ namespace pelnoLio.BLL
                         recamt = recamt ?? 0,
                         otheramt = otheryjAmt,
                         sumdiscountamt = sumdiscountAmt ?? 0,
-                        profitresult = sumYj - res1 - res2 - tokerAmt
+                        profitresult = sumYj - recoveryShare - saleShare - tokerAmt
                     };
                     List<BonusdetailModel> bonusdetailModels = new List<BonusdetailModel>();
                     foreach (var item in recoveryCooperateOprs)
                     {
-                        res1 = (sumYj / 2 * 0.1M) / (1 + item.Count);
+                        recoveryShare = (sumYj / 2 * 0.1M) / (1 + item.Count);
                         if (item.Count > 0)
                         {
-                            foreach (var item2 in item)
+                            foreach (var cooperator in item)
                             {
                                 bonusdetailModels.Add(new BonusdetailModel()
                                 {
-                                    operid = item2,
+                                    operid = cooperator,
                                     bonusrole = "回收协同人",
-                                    amt = (decimal)res1,
+                                    amt = recoveryShare,
                                     bonusremark = "回收协同人提成"
                                 });
                             }
@@ -123,42 +123,42 @@ namespace pelnoLio.BLL
                         {
                             operid = item,
                             bonusrole = "回收人",
-                            amt = (decimal)res1,
+                            amt = recoveryShare,
                             bonusremark = "回收提成"
                         });
                     }
 
-                    foreach (var item in auditCooperateOprs)
+                    foreach (var item in saleCooperateOprs)
                     {
-                        res2 = (sumYj / 2 * 0.1M) / (1 + item.Count);
+                        saleShare = (sumYj / 2 * 0.1M) / (1 + item.Count);
                         if (item.Count > 0)
                         {
-                            foreach (var item2 in item)
+                            foreach (var cooperator in item)
                             {
                                 bonusdetailModels.Add(new BonusdetailModel()
                                 {
-                                    operid = item2,
+                                    operid = cooperator,
                                     bonusrole = "出售协同人",
-                                    amt = (decimal)res2,
+                                    amt = saleShare,
                                     bonusremark = "出售协同人提成"
-                                }); ;
+                                });
                             }
                         }
                     }
-                    foreach (var item in auditOprs)
+                    foreach (var item in saleOprs)
                     {
                         bonusdetailModels.Add(new BonusdetailModel()
                         {
                             operid = item,
                             bonusrole = "出售人",
-                            amt = (decimal)res2,
+                            amt = saleShare,
                             bonusremark = "出售提成"
                         });
                     }
 
-                    if ((recoveryTokerOprs != null ? recoveryTokerOprs.Sum(t => t.Count) : 0) + (auditTokerOprs != null ? auditTokerOprs.Sum(t => t.Count) : 0) > 0)
+                    if ((recoveryTokerOprs != null ? recoveryTokerOprs.Sum(t => t.Count) : 0) + (saleTokerOprs != null ? saleTokerOprs.Sum(t => t.Count) : 0) > 0)
                     {
-                        tokerAmt = (sumYj * 0.02M) / ((recoveryTokerOprs != null ? recoveryTokerOprs.Sum(t => t.Count) : 0) + (auditTokerOprs != null ? auditTokerOprs.Sum(t => t.Count) : 0));
+                        tokerAmt = (sumYj * 0.02M) / ((recoveryTokerOprs != null ? recoveryTokerOprs.Sum(t => t.Count) : 0) + (saleTokerOprs != null ? saleTokerOprs.Sum(t => t.Count) : 0));
 
                         foreach (var item in recoveryTokerOprs)
                         {
@@ -174,7 +174,7 @@ namespace pelnoLio.BLL
                             });
                         }
 
-                        foreach (var item in auditTokerOprs)
+                        foreach (var item in saleTokerOprs)
                         {
                             item.ForEach(m =>
                             {
@@ -235,12 +235,12 @@ namespace pelnoLio.BLL
         /// </summary>
         /// <param name="r"></param>
         /// <returns></returns>
-        public bool SaveBonus(dynamic r)
+        public bool SaveBonus(dynamic dy)
         {
             try
             {
-                var bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(r.bonusmasterModel));
-                List<BonusdetailModel> bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(r.bonusdetailModels));
+                var bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(dy.bonusmasterModel));
+                List<BonusdetailModel> bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(dy.bonusdetailModels));
                 db.BeginTran();
                 int mid = db.Insertable(bonusmasterModel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteReturnIdentity();
                 bonusdetailModels.ForEach(m =>
@@ -265,12 +265,12 @@ namespace pelnoLio.BLL
         /// </summary>
         /// <param name="r"></param>
         /// <returns></returns>
-        public bool UpdateBonus(dynamic r)
+        public bool UpdateBonus(dynamic dy)
         {
             try
             {
-                var bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(r.bonusmasterModel));
-                var bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(r.bonusdetailModel));
+                var bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(dy.bonusmasterModel));
+                var bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(dy.bonusdetailModel));
 
                 db.BeginTran();
                 db.Updateable(bonusmasterModel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
@@ -295,12 +295,12 @@ namespace pelnoLio.BLL
         /// </summary>
         /// <param name="r"></param>
         /// <returns></returns>
-        public bool DelBonus(dynamic r)
+        public bool DelBonus(dynamic dy)
         {
             try
             {
-                BonusmasterModel bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(r.bonusmasterModel));
-                List<BonusdetailModel> bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(r.bonusdetailModel));
+                BonusmasterModel bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(dy.bonusmasterModel));
+                List<BonusdetailModel> bonusdetailModels = SerializeHelper.JsonDeserialize<List<BonusdetailModel>>(SerializeHelper.JsonSerialize(dy.bonusdetailModel));
 
                 if (bonusmasterModel == null || bonusmasterModel.isdel != (int)IsDel.Delete)
                 {
@@ -346,16 +346,16 @@ namespace pelnoLio.BLL
         /// </summary>
         /// <param name="r"></param>
         /// <returns></returns>
-        public List<BonusmasterModel> GetBonusModelPage(dynamic r, out int totalCount, bool isPage = true)
+        public List<BonusmasterModel> GetBonusModelPage(dynamic dy, out int totalCount, bool isPage = true)
         {
             int pageIndex = 1, pageSize = 10;
             totalCount = 0;
 
-            BonusmasterModel bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(r.bonusmasterModel));
-            int i = 0;
-            pageIndex = int.TryParse((string)r.PageIndex, out i) ? i : 1;
+            BonusmasterModel bonusmasterModel = SerializeHelper.JsonDeserialize<BonusmasterModel>(SerializeHelper.JsonSerialize(dy.bonusmasterModel));
+            int parsed = 0;
+            pageIndex = int.TryParse((string)dy.PageIndex, out parsed) ? parsed : 1;
 
-            pageSize = int.TryParse((string)r.PageCount, out i) ? i : 10;
+            pageSize = int.TryParse((string)dy.PageCount, out parsed) ? parsed : 10;
             var list = db.Queryable<BonusmasterModel>().Where(g => g.isdel != (int)IsDel.Delete)
                 .WhereIF(bonusmasterModel != null && bonusmasterModel.id != 0, g => g.id == bonusmasterModel.id)
                 .WhereIF(bonusmasterModel != null && !string.IsNullOrWhiteSpace(bonusmasterModel.orderno), g => (g.orderno == bonusmasterModel.orderno || g.watchescode == bonusmasterModel.orderno)).OrderByDescending(o => o.updatetime);
@@ -402,10 +402,10 @@ namespace pelnoLio.BLL
         /// </summary>
         /// <param name="r"></param>
         /// <returns></returns>
-        public List<BonusmasterModel> GetBonusModel(dynamic r)
+        public List<BonusmasterModel> GetBonusModel(dynamic dy)
         {
             int totalCount = 0;
-            return GetBonusModelPage(r, out totalCount, false);
+            return GetBonusModelPage(dy, out totalCount, false);
         }
         #endregion
     }

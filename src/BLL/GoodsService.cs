@@ -147,7 +147,7 @@ namespace pelnoLio.BLL
                 .OrderByDescending(o => o.updatetime);
             var goodsModels = isPage ? query.ToPageList(index, size, ref totalCount) : query.ToList();
             var goodsIds = goodsModels.Select(x => x.id).ToList();
-            var orderdetailMdoels = db
+            var goodsDetails = db
             .Queryable<GoodsDetailModel>().Where(p => goodsIds.Contains(p.goodsid)).ToList()
             .GroupBy(p => p.goodsid).ToDictionary(g => g.Key, g => g.ToList());
             var imgModels = db
@@ -159,7 +159,7 @@ namespace pelnoLio.BLL
                 goodsModel = new GoodsModel {id = m.id, goodsname = m.goodsname, goodsprc = m.goodsprc, goodsqty = m.goodsqty, goodsunit = m.goodsunit,
                     goodsremark = m.goodsremark, goodsimgurl = m.goodsimgurl, other1 = m.other1, other2 = m.other2, other3 = m.other3, classid = m.classid,
                     updatetime = m.updatetime, createtime = m.createtime },
-                goodsDetailModel = orderdetailMdoels.TryGetValue(m.id, out var goodsdetails) ? goodsdetails : new List<GoodsDetailModel>(),
+                goodsDetailModel = goodsDetails.TryGetValue(m.id, out var goodsdetails) ? goodsdetails : new List<GoodsDetailModel>(),
                 imgModels = imgModels.TryGetValue(m.id, out var img) ? img : new List<ImgModel> ()
             })
             .ToList();

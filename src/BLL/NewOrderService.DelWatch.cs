@@ -10,8 +10,8 @@ namespace pelnoLio.BLL
         {
             try
             {
-                OrdermasterModel dyobj = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
-                if (dyobj == null || dyobj.isdel != (int)IsDel.Delete)
+                OrdermasterModel master = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                if (master == null || master.isdel != (int)IsDel.Delete)
                 {
                     Log.Error($"删除手表操作类型错误");
                     return false;
@@ -19,7 +19,7 @@ namespace pelnoLio.BLL
                 try
                 {
                     db.BeginTran();
-                    db.Updateable<OrdermasterModel>(dyobj).UpdateColumnsIF(dyobj != null && dyobj.isdel == (int)IsDel.Delete, c => c.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+                    db.Updateable<OrdermasterModel>(master).UpdateColumnsIF(master != null && master.isdel == (int)IsDel.Delete, c => c.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                     db.CommitTran();
                 }
                 catch (Exception ex)

@@ -31,15 +31,15 @@ namespace pelnoLio.BLL
             int currentPage = 1;
             int pageSize = 10;
             totalCount = 0;
-            OrdermasterModel OrdermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+            OrdermasterModel ordermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
             OrderdetailMdoel orderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
             List<ImgModel> imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
             List<PayModel> payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
-            if (!((int.TryParse((string)dy.PageIndex, out int resultCurrent)) == false))
+            if (int.TryParse((string)dy.PageIndex, out int resultCurrent))
             {
                 currentPage = resultCurrent;
             }
-            if (!((int.TryParse((string)dy.PageCount, out int resultSize)) == false))
+            if (int.TryParse((string)dy.PageCount, out int resultSize))
             {
                 pageSize = resultSize;
             }
@@ -47,8 +47,8 @@ namespace pelnoLio.BLL
             List<OrdermasterModel> result = db.Queryable<OrdermasterModel>()
                 .LeftJoin<OrderdetailMdoel>((o, od) => od.orderno == o.orderno || od.orderno == o.sellorderno || od.masterid == o.id)
                 .Where(o => o.isdel != (int)IsDel.Delete)
-                .WhereIF(OrdermasterModel != null && !string.IsNullOrWhiteSpace(OrdermasterModel.orderno), o => o.orderno == OrdermasterModel.orderno)
-                .WhereIF(OrdermasterModel != null && OrdermasterModel.odertype != 0, o => o.odertype == OrdermasterModel.odertype)
+                .WhereIF(ordermasterModel != null && !string.IsNullOrWhiteSpace(ordermasterModel.orderno), o => o.orderno == ordermasterModel.orderno)
+                .WhereIF(ordermasterModel != null && ordermasterModel.odertype != 0, o => o.odertype == ordermasterModel.odertype)
                 .OrderByDescending(o => o.updatetime)
                 .Select((o, od) => o).Distinct()
                 .ToPageList(currentPage, pageSize, ref totalCount);

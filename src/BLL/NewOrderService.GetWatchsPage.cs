@@ -16,11 +16,11 @@ namespace pelnoLio.BLL
             totalCount = 0;
             OrdermasterModel ordermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel)) ?? new OrdermasterModel();
             List<ImgModel> imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
-            int intValue = 0;
-            int n1;
-            int n2;
-            n1 = int.TryParse((string)dy.PageIndex, out intValue) ? intValue : pageIndex;
-            n2 = int.TryParse((string)dy.PageCount, out intValue) ? intValue : pageSize;
+            int parsed = 0;
+            int index;
+            int size;
+            index = int.TryParse((string)dy.PageIndex, out parsed) ? parsed : pageIndex;
+            size = int.TryParse((string)dy.PageCount, out parsed) ? parsed : pageSize;
             if (ordermasterModel.odertype == 0)
                 ordermasterModel.odertype = (int)OperType.Pricing;
             List<OrdermasterModel> list = db.Queryable<OrdermasterModel>()
@@ -29,15 +29,15 @@ namespace pelnoLio.BLL
                     .WhereIF(ordermasterModel.odertype != 0, o => o.odertype == ordermasterModel.odertype)
                     .WhereIF(!string.IsNullOrWhiteSpace(ordermasterModel.orderno), o => o.orderno == ordermasterModel.orderno || o.sellorderno == ordermasterModel.orderno)
                 .OrderByDescending(o => o.updatetime)
-                .ToPageList(n1, n2, ref totalCount);
+                .ToPageList(index, size, ref totalCount);
             var masterIds = list.Select(x => x.id).ToList();
-            var imgModels2 = db.Queryable<ImgModel>()
+            var imgModelsDict = db.Queryable<ImgModel>()
                 .Where(p => masterIds.Contains(p.masterid))
                    .Where(p => p.isdel != (int)IsDel.Delete)
                 .ToList()
                 .GroupBy(p => p.masterid)
                 .ToDictionary(g => g.Key, g => g.ToList());
-            List<OrderApiModel> orderAPiList = list.Select(m => new OrderApiModel()
+            List<OrderApiModel> orderApiList = list.Select(m => new OrderApiModel()
             {
                 id = m.id,
                 parentorderno = m.parentorderno,
@@ -108,9 +108,9 @@ namespace pelnoLio.BLL
                     cooperateoperidList = m.cooperateoperidList,
                     detailid = m.detailid
                 },
-                imgModels = imgModels2.TryGetValue(m.id, out var imgList) ? imgList : new List<ImgModel>()
+                imgModels = imgModelsDict.TryGetValue(m.id, out var imgList) ? imgList : new List<ImgModel>()
             }).ToList();
-            return orderAPiList;
+            return orderApiList;
         }
     }
 }

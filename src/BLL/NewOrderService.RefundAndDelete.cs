@@ -20,12 +20,12 @@ namespace pelnoLio.BLL
         {
             try
             {
-                OrdermasterModel OrdermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                OrdermasterModel ordermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
                 OrderdetailMdoel orderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
                 List<ImgModel> imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
                 List<PayModel> payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
                 db.BeginTran();
-                orderdetailMdoel.masterid = OrdermasterModel.id;
+                orderdetailMdoel.masterid = ordermasterModel.id;
 
                 
                 if (orderdetailMdoel.opertype != (int)radtionSet.操作类型.拒绝退款
@@ -39,8 +39,8 @@ namespace pelnoLio.BLL
                 if (orderdetailMdoel.opertype == (int)radtionSet.操作类型.拒绝退款
                     ) //拒绝退款
                 {
-                    OrdermasterModel.odertype = (int)OperType.Recovery;
-                    db.Updateable<OrdermasterModel>(OrdermasterModel)
+                    ordermasterModel.odertype = (int)OperType.Recovery;
+                    db.Updateable<OrdermasterModel>(ordermasterModel)
                         .UpdateColumns(it => new { it.odertype })
                         .IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                 }

@@ -46,7 +46,7 @@ namespace pelnoLio.BLL
                         nextSeq = parsed + 1;
                     }
                 }
-                string orderno_ = $"{DateTime.Now:yyMMdd}{nextSeq:D3}";
+                string orderno = $"{DateTime.Now:yyMMdd}{nextSeq:D3}";
 
                 db.BeginTran();
 
@@ -55,11 +55,11 @@ namespace pelnoLio.BLL
                     //如果是销售，则使用卖单编号
                     if (item.ordermasterModel.odertype == (int)OperType.Sale)
                     {
-                        item.ordermasterModel.sellorderno = orderno_;
+                        item.ordermasterModel.sellorderno = orderno;
                         model.orderdetailMdoel.opertype = (int)OperType.Sale;
                     }
                     else {
-                        item.ordermasterModel.orderno = orderno_;
+                        item.ordermasterModel.orderno = orderno;
                         model.orderdetailMdoel.opertype = (int)OperType.Recovery;
                     }
                     
@@ -76,7 +76,7 @@ namespace pelnoLio.BLL
                         if (item.ordermasterModel.isstore == 1)
                         {
                             item.ordermasterModel.odertype = (int)OperType.StoreAppointment;
-                            item.ordermasterModel.sellorderno = orderno_;
+                            item.ordermasterModel.sellorderno = orderno;
                             model.orderdetailMdoel.opertype = (int)OperType.Sale;
                         }
 
@@ -93,7 +93,7 @@ namespace pelnoLio.BLL
                     }
 
                     model.orderdetailMdoel.masterid = masterid;
-                    model.orderdetailMdoel.orderno = orderno_;
+                    model.orderdetailMdoel.orderno = orderno;
                     model.orderdetailMdoel.remark = item.ordermasterModel.remark;
                     model.orderdetailMdoel.shipper = item.ordermasterModel.shipper;
                     model.orderdetailMdoel.sendsheetno = item.ordermasterModel.sendsheetno;
@@ -103,16 +103,16 @@ namespace pelnoLio.BLL
                     model.orderdetailMdoel.cooperateoperidList = item.ordermasterModel.cooperateoperidList;
                     model.orderdetailMdoel.ispartnership = item.ordermasterModel.ispartnership;
 
-                    int mid = db.Insertable(model.orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
+                    int detailid = db.Insertable(model.orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
 
                     // 图片，附件
-                    item.ImgModels.ForEach(m => { m.masterid = mid; });
+                    item.ImgModels.ForEach(m => { m.masterid = detailid; });
                     db.Insertable(item.ImgModels).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
 
                     // 主表收款信息
                     item.PayModels.ForEach(m =>
                     {
-                        m.masterid = mid;
+                        m.masterid = detailid;
                         if (item.ordermasterModel.odertype == (int)OperType.Sale || item.ordermasterModel.odertype == (int)OperType.StoreAppointment)
                         {
                             m.paytype = m.paytype == (int)PayType1.PayType11 ? (int)PayType2.PayType13 :
@@ -137,7 +137,7 @@ namespace pelnoLio.BLL
                     if (item != model.watchesList[0]) continue;
                     model.PayModels.ForEach(m =>
                     {
-                        m.masterid = mid;
+                        m.masterid = detailid;
                         if (item.ordermasterModel.odertype == (int)OperType.Sale || item.ordermasterModel.odertype == (int)OperType.StoreAppointment)
                         {
                             m.paytype = m.paytype == (int)PayType1.PayType11 ? (int)PayType2.PayType13 :
@@ -249,7 +249,7 @@ namespace pelnoLio.BLL
                         model.orderdetailMdoel.cooperateoperidList = item.ordermasterModel.cooperateoperidList;
                         model.orderdetailMdoel.ispartnership = item.ordermasterModel.ispartnership;
 
-                        int mid = db.Insertable(model.orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
+                        int detailid = db.Insertable(model.orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
 
                         // 图片，附件
                         item.ImgModels.ForEach(m => { m.masterid = wid; });
@@ -258,7 +258,7 @@ namespace pelnoLio.BLL
                         // 主表收款信息
                         item.PayModels.ForEach(m =>
                         {
-                            m.masterid = mid;
+                            m.masterid = detailid;
                             if (m.branchid == 0)
                             {
                                 if (item.ordermasterModel.branchid == 0)
@@ -278,7 +278,7 @@ namespace pelnoLio.BLL
                         if (item != model.watchesList[0]) continue;
                         model.PayModels.ForEach(m =>
                         {
-                            m.masterid = mid;
+                            m.masterid = detailid;
 
                             if (m.branchid == 0)
                             {
@@ -328,17 +328,17 @@ namespace pelnoLio.BLL
                     Log.Error("工单操作类型错误");
                     return false;
                 }
-                var tempid = db.Queryable<OrdermasterModel>().Where(o => o.orderno.StartsWith(DateTime.Now.ToString("yyMMdd"))).
+                var seq = db.Queryable<OrdermasterModel>().Where(o => o.orderno.StartsWith(DateTime.Now.ToString("yyMMdd"))).
                         Max(it => it.orderno);
-                if (!string.IsNullOrWhiteSpace(tempid))
-                    tempid = (int.Parse(tempid.Substring(tempid.Length - 3)) + 1).ToString("D3");
+                if (!string.IsNullOrWhiteSpace(seq))
+                    seq = (int.Parse(seq.Substring(seq.Length - 3)) + 1).ToString("D3");
                 else
-                    tempid = "001";
-                var orderno = DateTime.Now.ToString("yyMMdd") + tempid;
+                    seq = "001";
+                var orderno = DateTime.Now.ToString("yyMMdd") + seq;
                 db.BeginTran();
 
                 model.orderdetailMdoel.orderno = orderno;
-                var mid = db.Insertable(model.orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
+                var detailid = db.Insertable(model.orderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
 
                 foreach (var item in model.watchesList)
                 {
@@ -378,7 +378,7 @@ namespace pelnoLio.BLL
                     db.Insertable(item.PayModels).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                 }
 
-                model.PayModels.ForEach(m => { m.masterid = mid; });
+                model.PayModels.ForEach(m => { m.masterid = detailid; });
                 db.Insertable(model.PayModels).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                 db.CommitTran();
                 return true;

@@ -11,17 +11,17 @@ namespace pelnoLio.BLL
         {
             try
             {
-                OrderdetailMdoel order = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
-                if (string.IsNullOrWhiteSpace(order.orderno))
+                OrderdetailMdoel detail = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                if (string.IsNullOrWhiteSpace(detail.orderno))
                     return false;
 
-                order.isappr = 1;
+                detail.isappr = 1;
 
-                BonusService bs = new BonusService();
+                BonusService bonusService = new BonusService();
 
                 db.BeginTran();
 
-                db.Updateable<OrderdetailMdoel>(order)
+                db.Updateable<OrderdetailMdoel>(detail)
                     .UpdateColumns(it => new
                     {
                         it.isappr
@@ -29,7 +29,7 @@ namespace pelnoLio.BLL
                     .IgnoreColumns(new string[] { "updatetime", "createtime" })
                     .ExecuteCommand();
 
-                if (!bs.ApprAddBonus(order.orderno))
+                if (!bonusService.ApprAddBonus(detail.orderno))
                 {
                     db.RollbackTran();
                     return false;
@@ -61,9 +61,9 @@ namespace pelnoLio.BLL
             {
                 OrdermasterModel master = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
 
-                OrderdetailMdoel order = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
-                order.masterid = master.id;
-                order.opertype = 14;//修改销售价
+                OrderdetailMdoel detail = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                detail.masterid = master.id;
+                detail.opertype = 14;//修改销售价
 
                 db.BeginTran();
 
@@ -75,7 +75,7 @@ namespace pelnoLio.BLL
                     .IgnoreColumns(new string[] { "updatetime", "createtime" })
                     .ExecuteCommand();
 
-                db.Insertable<OrderdetailMdoel>(order)
+                db.Insertable<OrderdetailMdoel>(detail)
                     .IgnoreColumns(new string[] { "updatetime", "createtime" })
                     .ExecuteCommand();
 

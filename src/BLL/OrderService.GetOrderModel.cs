@@ -13,58 +13,58 @@ namespace pelnoLio.BLL
     {
         public List<OrderApiModel> GetOrderModel(dynamic dy)
         {
-            OrdermasterModel OrdermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
-            var orderdetailMdoels =SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+            OrdermasterModel ordermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+            var orderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
             var imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
             var payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
 
             var expression = Expressionable.Create<OrdermasterModel>();
-            if (OrdermasterModel != null)
+            if (ordermasterModel != null)
             {
-                if (!string.IsNullOrWhiteSpace(OrdermasterModel.orderno))
+                if (!string.IsNullOrWhiteSpace(ordermasterModel.orderno))
                 {
-                    expression.And(it => it.orderno == OrdermasterModel.orderno || it.watchescode == OrdermasterModel.orderno);
+                    expression.And(it => it.orderno == ordermasterModel.orderno || it.watchescode == ordermasterModel.orderno);
                 }
 
-                if (OrdermasterModel.odertype != 0)
+                if (ordermasterModel.odertype != 0)
                 {
-                    expression.And(it => it.odertype == OrdermasterModel.odertype);
+                    expression.And(it => it.odertype == ordermasterModel.odertype);
                 }
-                if (!string.IsNullOrWhiteSpace(OrdermasterModel.watchesbrand))
+                if (!string.IsNullOrWhiteSpace(ordermasterModel.watchesbrand))
                 {
-                    expression.And(it => it.watchesbrand.Contains(OrdermasterModel.watchesbrand));
+                    expression.And(it => it.watchesbrand.Contains(ordermasterModel.watchesbrand));
                 }
-                if (OrdermasterModel.watchesyear != null)
+                if (ordermasterModel.watchesyear != null)
                 {
-                    expression.And(it => it.watchesyear.Value.Year == OrdermasterModel.watchesyear.Value.Year);
+                    expression.And(it => it.watchesyear.Value.Year == ordermasterModel.watchesyear.Value.Year);
                 }
 
             }
 
-            var OrdermasterModels = this.db.Queryable<OrdermasterModel>().Where(expression.ToExpression()).OrderByDescending(o => o.updatetime).ToList();
-            var masterIds = OrdermasterModels.Select(x => x.id).ToList();
-            var orderdetailMdoelss = this.db.Queryable<OrderdetailMdoel>().Where(p =>  masterIds.Contains(p.masterid)  && p.isdel != (int)IsDel.Delete).WhereIF(OrdermasterModel != null && OrdermasterModel.operid != 0, p => p.operid == OrdermasterModel.operid).ToList();
+            var ordermasterModels = this.db.Queryable<OrdermasterModel>().Where(expression.ToExpression()).OrderByDescending(o => o.updatetime).ToList();
+            var masterIds = ordermasterModels.Select(x => x.id).ToList();
+            var detailList = this.db.Queryable<OrderdetailMdoel>().Where(p =>  masterIds.Contains(p.masterid)  && p.isdel != (int)IsDel.Delete).WhereIF(ordermasterModel != null && ordermasterModel.operid != 0, p => p.operid == ordermasterModel.operid).ToList();
 
-            var detailsIds = orderdetailMdoelss.Select(x => x.id ).ToList();
-            var imgModelss = this.db.Queryable<ImgModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete ).ToList();
+            var detailsIds = detailList.Select(x => x.id ).ToList();
+            var imgList = this.db.Queryable<ImgModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete ).ToList();
 
 
-            var orderDetails = orderdetailMdoelss
+            var orderDetails = detailList
             .GroupBy(p => p.masterid)
             .ToDictionary(
                 g => g.Key,
                 g => g.ToList()
             );
 
-            var imgModelsDict = imgModelss
+            var imgModelsDict = imgList
                 .GroupBy(p =>p.masterid)
                 .ToDictionary(g => g.Key, g => g.ToList());
-            var payModelss = this.db.Queryable<PayModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete).ToList();
+            var payList = this.db.Queryable<PayModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete).ToList();
 
 
 
-            // 将 payModelss 按 masterid 分组，并转换为字典
-            var payModelsDict = payModelss
+            // 将 payList 按 masterid 分组，并转换为字典
+            var payModelsDict = payList
                 .GroupBy(p => p.masterid)
                 .ToDictionary
                 (g => g.Key,
@@ -73,7 +73,7 @@ namespace pelnoLio.BLL
 
 
 
-            var ListOrderApiModel = OrdermasterModels.Select(m => new OrderApiModel
+            var orderApiModels = ordermasterModels.Select(m => new OrderApiModel
             {
 
                 id = m.id,
@@ -152,7 +152,7 @@ namespace pelnoLio.BLL
                 payModels = GetPayModels(details,payModelsDict)
             }).ToList();
 
-            return ListOrderApiModel;
+            return orderApiModels;
         }
     }
 }

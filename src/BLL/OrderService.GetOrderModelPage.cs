@@ -15,20 +15,20 @@ namespace pelnoLio.BLL
             int PageIndex = 1;
             int PageCount = 10;
             totalCount = 0;
-            OrdermasterModel OrdermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
-            var OrderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+            OrdermasterModel ordermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+            var orderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
             var imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
             var payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
-            int pIndex = 0;
-            PageIndex = int.TryParse((string)dy.PageIndex, out pIndex) ? pIndex : 1;
-            PageCount = int.TryParse((string)dy.PageCount, out pIndex) ? pIndex : 10;
+            int parsed = 0;
+            PageIndex = int.TryParse((string)dy.PageIndex, out parsed) ? parsed : 1;
+            PageCount = int.TryParse((string)dy.PageCount, out parsed) ? parsed : 10;
             var query = db.Queryable<OrdermasterModel>().LeftJoin<OrderdetailMdoel>((o, od) => od.orderno == o.orderno || od.orderno == o.sellorderno || od.masterid == o.id)
                 .Where((o, od) => o.isdel != (int)IsDel.Delete)
-                .WhereIF(OrdermasterModel != null && OrdermasterModel.id > 0, o => o.id == OrdermasterModel.id)
-                .WhereIF(OrdermasterModel != null && OrdermasterModel.operid != 0, (o, od) => od.operid == OrdermasterModel.operid)
-                .WhereIF(OrdermasterModel != null && !string.IsNullOrWhiteSpace(OrdermasterModel.orderno), (o, od) => o.orderno == OrdermasterModel.orderno || o.sellorderno == OrdermasterModel.orderno || o.watchescode == OrdermasterModel.orderno || o.watchestype == OrdermasterModel.orderno)
-                .WhereIF(OrdermasterModel != null && OrdermasterModel.odertype !=  0 , (o, od) => o.odertype == OrdermasterModel.odertype)
-                .WhereIF(OrdermasterModel != null && OrdermasterModel.branchid != 0, (o, od) => o.branchid == OrdermasterModel.branchid)
+                .WhereIF(ordermasterModel != null && ordermasterModel.id > 0, o => o.id == ordermasterModel.id)
+                .WhereIF(ordermasterModel != null && ordermasterModel.operid != 0, (o, od) => od.operid == ordermasterModel.operid)
+                .WhereIF(ordermasterModel != null && !string.IsNullOrWhiteSpace(ordermasterModel.orderno), (o, od) => o.orderno == ordermasterModel.orderno || o.sellorderno == ordermasterModel.orderno || o.watchescode == ordermasterModel.orderno || o.watchestype == ordermasterModel.orderno)
+                .WhereIF(ordermasterModel != null && ordermasterModel.odertype !=  0 , (o, od) => o.odertype == ordermasterModel.odertype)
+                .WhereIF(ordermasterModel != null && ordermasterModel.branchid != 0, (o, od) => o.branchid == ordermasterModel.branchid)
                 ;
             List<OrdermasterModel> ordermasterModels = new List<OrdermasterModel>();
             if (!isPage)
@@ -42,15 +42,15 @@ namespace pelnoLio.BLL
                     .Distinct().ToPageList(PageIndex, PageCount, ref totalCount);
             }
             var masterIds = ordermasterModels.Select(x => x.id).ToList();
-            var dlist = db.Queryable<OrderdetailMdoel>().Where(p => masterIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete)
-                .WhereIF(OrdermasterModel != null && OrdermasterModel.operid != 0, p => p.operid == OrdermasterModel.operid)
+            var detailList = db.Queryable<OrderdetailMdoel>().Where(p => masterIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete)
+                .WhereIF(ordermasterModel != null && ordermasterModel.operid != 0, p => p.operid == ordermasterModel.operid)
                 .ToList();
-            var detailsIds = dlist.Select(x => x.id).ToList();
-            var orderDetails = dlist.GroupBy(p => p.masterid)
+            var detailsIds = detailList.Select(x => x.id).ToList();
+            var orderDetails = detailList.GroupBy(p => p.masterid)
                         .ToDictionary(g => g.Key, g => g.ToList());
-            var imglist = db.Queryable<ImgModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete).ToList()
+            var imgModelsDict = db.Queryable<ImgModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete).ToList()
                 .GroupBy(p => p.masterid).ToDictionary(g => g.Key, g => g.ToList());
-            var plist = db.Queryable<PayModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete).ToList()
+            var payModelsDict = db.Queryable<PayModel>().Where(p => detailsIds.Contains(p.masterid) && p.isdel != (int)IsDel.Delete).ToList()
                 .GroupBy(p => p.masterid).ToDictionary(g => g.Key, g => g.ToList());
             return ordermasterModels.Select(m => new OrderApiModel
             {
@@ -124,8 +124,8 @@ namespace pelnoLio.BLL
                     discountrate = m.discountrate,
                 },
                 orderdetailMdoels = orderDetails.TryGetValue(m.id, out var details) ? details : new List<OrderdetailMdoel>(),
-                imgModels = GetImgModels(details, imglist),
-                payModels= GetPayModels(details, plist)
+                imgModels = GetImgModels(details, imgModelsDict),
+                payModels= GetPayModels(details, payModelsDict)
             }).ToList();
         }
     }

@@ -20,15 +20,15 @@ namespace pelnoLio.BLL
                 {
                     return new List<ImgModel>();
                 }
-                var ordeids = orderdetailMdoels.Select(x => x.id).ToList();
+                var detailIds = orderdetailMdoels.Select(x => x.id).ToList();
                 var models = new List<ImgModel>();
-                foreach (var item in ordeids)
+                foreach (var item in detailIds)
                 {
                     List<ImgModel> found;
-                    var moss = imgModels.TryGetValue(item, out found) ? found : new List<ImgModel>();
-                    if (moss != null && moss.Count > 0)
+                    var imgs = imgModels.TryGetValue(item, out found) ? found : new List<ImgModel>();
+                    if (imgs != null && imgs.Count > 0)
                     {
-                        models.AddRange(moss);
+                        models.AddRange(imgs);
                     }
                 }
                 return models;
@@ -51,15 +51,15 @@ namespace pelnoLio.BLL
                 {
                     return new List<PayModel>();
                 }
-                var ordeids = orderdetailMdoels.Select(x => x.id).ToList();
+                var detailIds = orderdetailMdoels.Select(x => x.id).ToList();
                 var models = new List<PayModel>();
-                foreach (var item in ordeids)
+                foreach (var item in detailIds)
                 {
                     List<PayModel> found;
-                    var moss = payModels.TryGetValue(item, out found) ? found : new List<PayModel>();
-                    if (moss != null && moss.Count > 0)
+                    var pays = payModels.TryGetValue(item, out found) ? found : new List<PayModel>();
+                    if (pays != null && pays.Count > 0)
                     {
-                        models.AddRange(moss);
+                        models.AddRange(pays);
                     }
                 }
                 return models;

@@ -21,15 +21,15 @@ namespace pelnoLio.BLL
             try
             {
 
-                OrderdetailMdoel orderd = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                OrderdetailMdoel detail = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
                 List<ImgModel> imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
                 List<PayModel> payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModel));
-                orderd.opertype = 30;//保单操作类型
+                detail.opertype = 30;//保单操作类型
                 payModels = payModels.Where(p => p.paytype == 31 || p.paytype == 30).ToList();
                 db.BeginTran();
-                int wid = db.Insertable(orderd).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteReturnIdentity();
-                payModels.ForEach(m => { m.masterid = wid; });
-                imgModels.ForEach(m => { m.masterid = wid; });
+                int detailid = db.Insertable(detail).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteReturnIdentity();
+                payModels.ForEach(m => { m.masterid = detailid; });
+                imgModels.ForEach(m => { m.masterid = detailid; });
                 db.Insertable(payModels).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                 db.Insertable(imgModels).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                 db.CommitTran();

@@ -13,22 +13,22 @@ namespace pelnoLio.BLL
 {
     public partial class OrderService:BaseBLL
     {
-        public dynamic GetPerformance(dynamic dy1, out int totalCount, bool isPage = true)
+        public dynamic GetPerformance(dynamic dy, out int totalCount, bool isPage = true)
         {
             DateTime startDate = default, endDate = default;
 
             totalCount = 0;
             var pageIndex = 1;
             var pageSize = 10;
-            var model1 = SerializeHelper.JsonDeserialize<dynamic>(SerializeHelper.JsonSerialize(dy1.objectEntity));
+            var entity = SerializeHelper.JsonDeserialize<dynamic>(SerializeHelper.JsonSerialize(dy.objectEntity));
 
             int parsed = 0;
-            pageIndex = int.TryParse((string)dy1.PageIndex, out parsed) ? parsed : 1;
-            pageSize = int.TryParse((string)dy1.PageCount, out parsed) ? parsed : 10;
-            int branchId = (int?)model1.branchId ?? 0;
-            int operid= (int?)model1.operid ?? 0;
-             DateTime.TryParseExact ((string)model1.startDate, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate);
-            DateTime.TryParseExact((string)model1.endDate, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out endDate);
+            pageIndex = int.TryParse((string)dy.PageIndex, out parsed) ? parsed : 1;
+            pageSize = int.TryParse((string)dy.PageCount, out parsed) ? parsed : 10;
+            int branchId = (int?)entity.branchId ?? 0;
+            int operid= (int?)entity.operid ?? 0;
+             DateTime.TryParseExact ((string)entity.startDate, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate);
+            DateTime.TryParseExact((string)entity.endDate, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out endDate);
 
 
 
@@ -42,15 +42,15 @@ namespace pelnoLio.BLL
                 .WhereIF(endDate != default(DateTime), (d, m, u) => d.createtime <= endDate.AddHours(23).AddMinutes(59).AddSeconds(59));
              if (!isPage)
              {
-                var res1 = query.Select((d, m, u) => new { OrderDetail= d, OrderMaster= m, UserModel =u })
+                var allRows = query.Select((d, m, u) => new { OrderDetail= d, OrderMaster= m, UserModel =u })
                     .ToList();// 执行查询
 
-                return  new { rows = res1 };
+                return  new { rows = allRows };
              }
 
 
             //执行分页查询
-            var res = query.Select((d, m, u) => new { OrderDetail = d, OrderMaster = m,UserModel=u })
+            var pageRows = query.Select((d, m, u) => new { OrderDetail = d, OrderMaster = m,UserModel=u })
                 .ToPageList(pageIndex, pageSize, ref totalCount);
             try
             {
@@ -79,7 +79,7 @@ namespace pelnoLio.BLL
                   .Select((d, m, u) => m.sellamt)// 执行查询
                    .ToList()
                    .Sum(x => x ?? 0);
-                var fixamt = db.Queryable<OrderdetailMdoel, OrdermasterModel, UserModel>((d, m, u) =>
+                var fixes = db.Queryable<OrderdetailMdoel, OrdermasterModel, UserModel>((d, m, u) =>
               new JoinQueryInfos(JoinType.Left, d.orderno == m.orderno || d.orderno == m.sellorderno, JoinType.Left, u.id == d.operid)
            )
            .WhereIF(branchId > 0, (d, m, u) => u.branchId == branchId) // 添加分支ID条件
@@ -91,14 +91,14 @@ namespace pelnoLio.BLL
                 .Select((d, m, u) => new { FixAmt= m.fixamt })
                .ToList();
                // 执行查询
-              var countFix = fixamt.Count;
-              var  fixAmt = fixamt.Sum(x => x.FixAmt ?? 0);
+              var countFix = fixes.Count;
+              var  fixAmt = fixes.Sum(x => x.FixAmt ?? 0);
                 return new {
                     orderAmt=amt,
                     sellAmt= sellamt,
                     countFix ,
                     fixAmt ,
-                    rows =  res };
+                    rows =  pageRows };
             }
             catch (Exception ex)
             {

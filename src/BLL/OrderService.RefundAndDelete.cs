@@ -15,31 +15,31 @@ namespace pelnoLio.BLL
             try
             {
                 OrdermasterModel master = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
-                var d = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
-                List<PayModel> i = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
-                List<ImgModel> g = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+                var detail = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                List<PayModel> pays = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
+                List<ImgModel> imgs = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
                 db.BeginTran();
-                d.masterid = master.id;
-                if (d.opertype != (int)radtionSet.操作类型.拒绝退款 && d.opertype != (int)radtionSet.操作类型.退款)
+                detail.masterid = master.id;
+                if (detail.opertype != (int)radtionSet.操作类型.拒绝退款 && detail.opertype != (int)radtionSet.操作类型.退款)
                 {
                     db.RollbackTran();
                     return false;
                 }
-                if (d.opertype == (int)radtionSet.操作类型.拒绝退款)
+                if (detail.opertype == (int)radtionSet.操作类型.拒绝退款)
                 {
                     db.Updateable(master)
                               .UpdateColumns(it => new { it.odertype })
                               .IgnoreColumns(new string[] { "updatetime", "createtime" })
                               .ExecuteCommand();
                 }
-                var did = db.Insertable(d)
+                var detailid = db.Insertable(detail)
                     .IgnoreColumns(new string[] { "updatetime", "createtime" })
                     .ExecuteReturnIdentity();
-                i.ForEach(m => m.masterid = did);
-                g.ForEach(m => m.masterid = did);
-                db.Insertable(i)
+                pays.ForEach(m => m.masterid = detailid);
+                imgs.ForEach(m => m.masterid = detailid);
+                db.Insertable(pays)
                     .IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
-                db.Insertable(g)
+                db.Insertable(imgs)
                     .IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
 
                 db.CommitTran();

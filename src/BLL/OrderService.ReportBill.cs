@@ -19,31 +19,31 @@ namespace pelnoLio.BLL
             try
             {
                 string sql = "";
-                string pz = $@" where 1= 1  and pm.operid is not null and pm.branchId is not null and pm.isdel <> 1 ";
+                string where = $@" where 1= 1  and pm.operid is not null and pm.branchId is not null and pm.isdel <> 1 ";
                 var pars = new List<SugarParameter>();
 
                 //时间筛选
                 if (dy.startdate != null)
                 {
-                    pz += @" and pm.createtime >= @startdate ";
+                    where += @" and pm.createtime >= @startdate ";
                     pars.Add(new SugarParameter("@startdate", Convert.ToString(dy.startdate)));
                 }
                 if (dy.enddate != null)
                 {
-                    pz += @" and pm.createtime <= @enddate ";
+                    where += @" and pm.createtime <= @enddate ";
                     pars.Add(new SugarParameter("@enddate", Convert.ToString(dy.enddate)));
                 }
 
                 //公司id
                 if (dy.branchid != null && dy.branchid != 0)
                 {
-                    pz += @" and pm.branchId = @branchid ";
+                    where += @" and pm.branchId = @branchid ";
                     pars.Add(new SugarParameter("@branchid", Convert.ToString(dy.branchid)));
                 }
                 //客服人ID
                 if (dy.operid != null && dy.operid != 0)
                 {
-                    pz += @" and pm.operid = @operid ";
+                    where += @" and pm.operid = @operid ";
                     pars.Add(new SugarParameter("@operid", Convert.ToString(dy.operid)));
                 }
 
@@ -52,7 +52,7 @@ sum(case when pm.paytype in (1,3,9,11) then IFNULL(pm.payamt,0) else 0 end) as p
 sum(case when pm.paytype in (2,4,5,12) then IFNULL(pm.payamt,0) else 0 end) as incomeamt 
  from paymodel pm 
 LEFT JOIN branchmodel bm ON bm.id = pm.branchId
- {pz}
+ {where}
 GROUP BY bm.`name`,bm.id ";
 
                 ret = db.Ado.SqlQuery<dynamic>(sql, pars).Select(d =>

@@ -28,33 +28,29 @@ namespace pelnoLio.BLL
             {
                 string sql = "";//没有分页
                 List<SugarParameter> pars = new List<SugarParameter>();
-                string txt = " where 1= 1  and pm.operid is not null and pm.branchId is not null and pm.isdel <> 1 " ;
+                string where = " where 1= 1  and pm.operid is not null and pm.branchId is not null and pm.isdel <> 1 " ;
                 if (dy.startdate != null)
                 {
-                    string csql = " and pm.createtime >= @startdate ";
-                    txt += csql;
+                    where += " and pm.createtime >= @startdate ";
                     pars.Add(new SugarParameter("@startdate", dy.startdate.ToString()));
                 }
 
 
                 if (dy.enddate != null)
                 {
-                    string csql = " and pm.createtime <= @enddate ";
-                    txt += csql;
+                    where += " and pm.createtime <= @enddate ";
                     pars.Add(new SugarParameter("@enddate", dy.enddate.ToString()));
                 }
 
                 if (dy.branchid != null && dy.branchid != 0)
                 {
-                    string csql = " and pm.branchId = @branchid ";
-                    txt += csql;
+                    where += " and pm.branchId = @branchid ";
                     pars.Add(new SugarParameter("@branchid", dy.branchid.ToString()));
                 }
 
                 if (dy.operid != null && dy.operid != 0)
                 {
-                    string csql = " and pm.operid = @operid ";
-                    txt += csql;
+                    where += " and pm.operid = @operid ";
                     pars.Add(new SugarParameter("@operid", dy.operid.ToString()));
                 }
 
@@ -66,7 +62,7 @@ sum(case when pm.paytype in (2,4,5,12) then IFNULL(pm.payamt,0) else 0 end) as i
 LEFT JOIN usermodel um ON um.id = pm.operid
  {0}
 GROUP BY um.`name`,um.id  "
-            , txt);
+            , where);
                 list = db.Ado.SqlQuery<dynamic>(sql, pars).Select(d =>new ReportBillApiModel
                     {
                         branchname = d.branchname,

@@ -41,9 +41,9 @@ namespace pelnoLio.BLL
         {
             try
             {
-                OrdermasterModel OrdermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                OrdermasterModel ordermasterModel = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
 
-                OrderdetailMdoel OrderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                OrderdetailMdoel orderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
 
                 List<ImgModel> imglist = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
 
@@ -51,33 +51,33 @@ namespace pelnoLio.BLL
 
 
                 db.BeginTran();
-                db.Updateable(OrdermasterModel).IgnoreColumns(o => new { o.updatetime,o.createtime }).ExecuteCommand();
-                db.Updateable(OrderdetailMdoel).IgnoreColumns(o => new { o.orderno, o.updatetime, o.createtime }).ExecuteCommand();
+                db.Updateable(ordermasterModel).IgnoreColumns(o => new { o.updatetime,o.createtime }).ExecuteCommand();
+                db.Updateable(orderdetailMdoel).IgnoreColumns(o => new { o.orderno, o.updatetime, o.createtime }).ExecuteCommand();
 
-                var exception = db.Storageable(imglist).ToStorage();
-                exception.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
-                exception.AsUpdateable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+                var imgStorage = db.Storageable(imglist).ToStorage();
+                imgStorage.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+                imgStorage.AsUpdateable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
 
                 paylist.ForEach(m=> {
-                    m.masterid = OrderdetailMdoel.id;
+                    m.masterid = orderdetailMdoel.id;
                     if (m.branchid == 0)
                     {
-                        if (OrdermasterModel.branchid == 0)
+                        if (ordermasterModel.branchid == 0)
                         {
-                            int branchid = db.Queryable<UserModel>().Where(o => o.id == OrdermasterModel.operid).Select(o => o.branchId).First();
+                            int branchid = db.Queryable<UserModel>().Where(o => o.id == ordermasterModel.operid).Select(o => o.branchId).First();
                             m.branchid = branchid;
                         }
                         else
                         {
-                            m.branchid = OrdermasterModel.branchid;
+                            m.branchid = ordermasterModel.branchid;
                         }
 
                     }
                    
                      });
-                var exception2 = db.Storageable(paylist).ToStorage();
-                exception2.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
-                exception2.AsUpdateable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+                var payStorage = db.Storageable(paylist).ToStorage();
+                payStorage.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+                payStorage.AsUpdateable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
 
                 db.CommitTran();
                 return true;
@@ -100,9 +100,9 @@ namespace pelnoLio.BLL
 
                 db.BeginTran();
 
-                var exception = db.Storageable(imglist).ToStorage();
-                exception.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
-                exception.AsUpdateable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+                var imgStorage = db.Storageable(imglist).ToStorage();
+                imgStorage.AsInsertable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
+                imgStorage.AsUpdateable.IgnoreColumns(o => new { o.updatetime, o.createtime }).ExecuteCommand();
 
                 db.CommitTran();
                 return true;

@@ -77,14 +77,14 @@ namespace pelnoLio.BLL
 
                 if (ordermasterModel.odertype == (int)OperType.Pricing)
                 {
-                    var dingjiausers = db.Queryable<UserModel>().LeftJoin<RoleModel>((u, r) => r.id == u.roleid).Where((u, r) => r.rolepower.Contains("2305;")).ToList();
-                    foreach(var dingjiauser in dingjiausers)
+                    var pricers = db.Queryable<UserModel>().LeftJoin<RoleModel>((u, r) => r.id == u.roleid).Where((u, r) => r.rolepower.Contains("2305;")).ToList();
+                    foreach(var pricer in pricers)
                     {
                         MessageModel message = new MessageModel
                         {
                             msg_text = "您有一条新定价消息，点击定价！",
                             other1 = ordermasterModel.orderno,
-                            operid = dingjiauser.id,
+                            operid = pricer.id,
                             isread = 0
                         };
                         db.Insertable(message).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();

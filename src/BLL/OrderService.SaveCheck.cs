@@ -26,8 +26,8 @@ namespace pelnoLio.BLL
                 detail.masterid = master.id;
                 detail.opertype = 8;//盘点
 
-                int wid = db.Insertable(detail).IgnoreColumns(new[] { "updatetime", "createtime" }).ExecuteReturnIdentity();
-                imgs.ForEach(m => m.masterid = wid);
+                int detailid = db.Insertable(detail).IgnoreColumns(new[] { "updatetime", "createtime" }).ExecuteReturnIdentity();
+                imgs.ForEach(m => m.masterid = detailid);
                 db.Insertable(imgs).IgnoreColumns(new[] { "updatetime", "createtime" }).ExecuteCommand();
                 db.CommitTran();
 

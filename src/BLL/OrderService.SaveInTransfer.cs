@@ -19,18 +19,18 @@ namespace pelnoLio.BLL
         {
             try
             {
-                OrderdetailMdoel OrderdetailMdoel = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
+                OrderdetailMdoel detail = SerializeHelper.JsonDeserialize<OrderdetailMdoel>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoel));
                 List<ImgModel> imgModels = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
                 List<PayModel> payModels = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModel));
-                OrderdetailMdoel.opertype = 30;
+                detail.opertype = 30;
                 payModels = payModels.Where(p => p.paytype == 31 || p.paytype == 30)?.ToList();
                 db.BeginTran();
-                if (OrderdetailMdoel.id == 0)
-                    OrderdetailMdoel.id = db.Insertable(OrderdetailMdoel).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
+                if (detail.id == 0)
+                    detail.id = db.Insertable(detail).IgnoreColumns("updatetime", "createtime").ExecuteReturnIdentity();
                 else
-                    db.Updateable(OrderdetailMdoel).UpdateColumns(it => new { it.opertype }).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
-                payModels.ForEach(m => { m.masterid = OrderdetailMdoel.id; });
-                imgModels.ForEach(m => { m.masterid = OrderdetailMdoel.id; });
+                    db.Updateable(detail).UpdateColumns(it => new { it.opertype }).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                payModels.ForEach(m => { m.masterid = detail.id; });
+                imgModels.ForEach(m => { m.masterid = detail.id; });
                 var payStorage = db.Storageable(payModels).ToStorage();
                 payStorage.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                 payStorage.AsUpdateable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();

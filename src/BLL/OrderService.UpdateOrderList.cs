@@ -15,22 +15,22 @@ namespace pelnoLio.BLL
         {
             try
             {
-                OrdermasterModel mm = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
-                List<OrderdetailMdoel> ll = SerializeHelper.JsonDeserialize<List<OrderdetailMdoel>>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoels)); ;
-                List<ImgModel> llm = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
-                List<PayModel> lst = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
+                OrdermasterModel master = SerializeHelper.JsonDeserialize<OrdermasterModel>(SerializeHelper.JsonSerialize(dy.OrdermasterModel));
+                List<OrderdetailMdoel> details = SerializeHelper.JsonDeserialize<List<OrderdetailMdoel>>(SerializeHelper.JsonSerialize(dy.OrderdetailMdoels));
+                List<ImgModel> imgs = SerializeHelper.JsonDeserialize<List<ImgModel>>(SerializeHelper.JsonSerialize(dy.ImgModels));
+                List<PayModel> pays = SerializeHelper.JsonDeserialize<List<PayModel>>(SerializeHelper.JsonSerialize(dy.PayModels));
 
                 db.BeginTran();
-                db.Updateable<OrdermasterModel>(mm).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
-                var detstoget = db.Storageable(ll).ToStorage();
-                detstoget.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
-                detstoget.AsUpdateable.IgnoreColumns("sellorderno","orderno", "updatetime", "createtime").ExecuteCommand();
-                var imgget = db.Storageable(llm).ToStorage(); 
-                imgget.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
-                imgget.AsUpdateable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
-                var payget = db.Storageable(lst).ToStorage(); 
-                payget.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
-                payget.AsUpdateable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                db.Updateable<OrdermasterModel>(master).IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                var detailStorage = db.Storageable(details).ToStorage();
+                detailStorage.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                detailStorage.AsUpdateable.IgnoreColumns("sellorderno","orderno", "updatetime", "createtime").ExecuteCommand();
+                var imgStorage = db.Storageable(imgs).ToStorage(); 
+                imgStorage.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                imgStorage.AsUpdateable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                var payStorage = db.Storageable(pays).ToStorage(); 
+                payStorage.AsInsertable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
+                payStorage.AsUpdateable.IgnoreColumns("updatetime", "createtime").ExecuteCommand();
                 db.CommitTran();
                 return true;
             } 

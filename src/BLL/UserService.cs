@@ -145,23 +145,23 @@ namespace pelnoLio.BLL
 
             try
             {
-                BranchModel g = SerializeHelper.JsonDeserialize<BranchModel>(SerializeHelper.JsonSerialize(dy.BranchModel));
-                RoleModel r = SerializeHelper.JsonDeserialize<RoleModel>(SerializeHelper.JsonSerialize(dy.RoleModel));
-                UserModel u = SerializeHelper.JsonDeserialize<UserModel>(SerializeHelper.JsonSerialize(dy.UserModel));
+                BranchModel branch = SerializeHelper.JsonDeserialize<BranchModel>(SerializeHelper.JsonSerialize(dy.BranchModel));
+                RoleModel role = SerializeHelper.JsonDeserialize<RoleModel>(SerializeHelper.JsonSerialize(dy.RoleModel));
+                UserModel user = SerializeHelper.JsonDeserialize<UserModel>(SerializeHelper.JsonSerialize(dy.UserModel));
                 try
                 {
                     db.BeginTran();
-                    if (g != null && g.isdel == (int)IsDel.Delete)
+                    if (branch != null && branch.isdel == (int)IsDel.Delete)
                     {
-                        db.Updateable<BranchModel>(g).UpdateColumnsIF(g != null && g.isdel == (int)IsDel.Delete, up => up.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+                        db.Updateable<BranchModel>(branch).UpdateColumnsIF(branch != null && branch.isdel == (int)IsDel.Delete, up => up.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                     }
-                    if (r != null && r.isdel == (int)IsDel.Delete)
+                    if (role != null && role.isdel == (int)IsDel.Delete)
                     {
-                        db.Updateable<RoleModel>(r).UpdateColumnsIF(r != null && r.isdel == (int)IsDel.Delete, up => up.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+                        db.Updateable<RoleModel>(role).UpdateColumnsIF(role != null && role.isdel == (int)IsDel.Delete, up => up.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                     }
-                    if (u != null && u.isdel == (int)IsDel.Delete)
+                    if (user != null && user.isdel == (int)IsDel.Delete)
                     {
-                        db.Updateable<UserModel>(u).UpdateColumnsIF(u != null && u.isdel == (int)IsDel.Delete, up => up.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
+                        db.Updateable<UserModel>(user).UpdateColumnsIF(user != null && user.isdel == (int)IsDel.Delete, up => up.isdel).IgnoreColumns(new string[] { "updatetime", "createtime" }).ExecuteCommand();
                     }
                     db.CommitTran();
                 }

@@ -542,16 +542,16 @@ namespace pelnoLio.Controllers
 
                     foreach (var ditem in item.payModels)
                     {
-                        var ss= "";
+                        var payOperName= "";
                         if (ditem.operid != 0)
                         {
-                            ss = users.Where(o => o.id == ditem.operid).FirstOrDefault()?.name;
+                            payOperName = users.Where(o => o.id == ditem.operid).FirstOrDefault()?.name;
                         }
    
                         var ord = item.orderdetailMdoels.Where(o => o.id == ditem.masterid).FirstOrDefault();
                         details.Add(new WatchDetail
                         {
-                            Operator = ss,
+                            Operator = payOperName,
                             Paychannel = ditem.paychannel,
                             Type = ConvertHelp.PayTypeConvert(ditem.paytype),
                             Currency = ditem.currencytype==2?"港币": ditem.currencytype == 3 ? "USDT": ditem.currencytype==4? "新加坡币":"人民币",
@@ -698,18 +698,18 @@ namespace pelnoLio.Controllers
             using (UserService userService = new UserService())
             {
                 var users = userService.GetUserModels();
-                var branchService = userService.GetBranchModels();
-                foreach (var item1 in list)
+                var branches = userService.GetBranchModels();
+                foreach (var row in list)
                 {
-                    var orderDetail = item1.OrderDetail;
-                    var item = item1.OrderMaster;
-                    var UserModel = item1.UserModel;
+                    var orderDetail = row.OrderDetail;
+                    var item = row.OrderMaster;
+                    var userModel = row.UserModel;
 
-                    var user = users.Where(o => o.id == UserModel.id).FirstOrDefault()?.name;
-                    var companyName = branchService.Where(o => o.id == UserModel.branchId).FirstOrDefault()?.name;
+                    var user = users.Where(o => o.id == userModel.id).FirstOrDefault()?.name;
+                    var companyName = branches.Where(o => o.id == userModel.branchId).FirstOrDefault()?.name;
                     exportList.Add(new RecyclingSaleRecord
                     {
-                        Date = ((DateTime)item1.OrderDetail.createtime).ToString("yyyy-MM-dd"),                    // 回收/出售日期
+                        Date = ((DateTime)row.OrderDetail.createtime).ToString("yyyy-MM-dd"),                    // 回收/出售日期
                         CompanyName = companyName,           // 公司名称
                         Operator = user,                 // 操作人
                         RecycleQuantity = 1,           // 回收数量
@@ -746,7 +746,7 @@ namespace pelnoLio.Controllers
                 }
 
                 // 转换为导出用的数据结构
-                var exportData = GetAssetExcelModeFromService(list);
+                var exportData = GetAssetExcelModelFromService(list);
 
                 // 生成Excel文件
                 var excelBytes = ExcelExportHelper.Instance.ExportAssetData(exportData);
@@ -762,14 +762,14 @@ namespace pelnoLio.Controllers
         /// <summary>
         /// 从流动资产数据中获取导出数据
         /// </summary>
-        private List<AssetExcelModel> GetAssetExcelModeFromService(dynamic list)
+        private List<AssetExcelModel> GetAssetExcelModelFromService(dynamic list)
         {
             var exportList = new List<AssetExcelModel>();
 
             using (UserService userService = new UserService())
             {
                 var users = userService.GetUserModels();
-                var branchService = userService.GetBranchModels();
+                var branches = userService.GetBranchModels();
                 foreach (var item in list)
                 {
                     var user = users.Where(o => o.id == item.userid).FirstOrDefault()?.name;
@@ -809,7 +809,7 @@ namespace pelnoLio.Controllers
                 }
 
                 // 转换为导出用的数据结构
-                var exportData = GetFixedAssetExcelModeFromService(list);
+                var exportData = GetFixedAssetExcelModelFromService(list);
 
                 // 生成Excel文件
                 var excelBytes = ExcelExportHelper.Instance.ExportAssetData(exportData);
@@ -825,7 +825,7 @@ namespace pelnoLio.Controllers
         /// <summary>
         /// 从固定资产数据中获取导出数据
         /// </summary>
-        private List<AssetExcelModel> GetFixedAssetExcelModeFromService(dynamic list)
+        private List<AssetExcelModel> GetFixedAssetExcelModelFromService(dynamic list)
         {
             var exportList = new List<AssetExcelModel>();
  

@@ -158,7 +158,7 @@ namespace pelnoLio.Controllers
 
             using (var userService = new UserService())
             {
-                var operRes = userService.GetUserModels();
+                var users = userService.GetUserModels();
                 foreach (var item in list)
                 {
                     var orderItem = new OrderShare();
@@ -169,13 +169,13 @@ namespace pelnoLio.Controllers
                     orderItem.OtherFees = item.otheramt;
                     orderItem.BargainAmount = item.sumdiscountamt;
                     orderItem.NetProfit = item.profitresult;
-                    orderItem.Operator = operRes.Where(o => o.id == item.operid).FirstOrDefault()?.name;
+                    orderItem.Operator = users.Where(o => o.id == item.operid).FirstOrDefault()?.name;
 
                     List<OrderShareDetail> details = new List<OrderShareDetail>();
                     foreach (BonusdetailModel sitem in item.bonusdetailModel)
                     {
                         OrderShareDetail detail = new OrderShareDetail();
-                         detail.OrderSharePerson = operRes.Where(o => o.id == sitem.operid).FirstOrDefault()?.name;
+                         detail.OrderSharePerson = users.Where(o => o.id == sitem.operid).FirstOrDefault()?.name;
                         detail.OrderShareRole = sitem.bonusrole;
                         detail.OrderShareAmount = sitem.amt;
                         detail.OrderShareDescription = sitem.bonusremark;
