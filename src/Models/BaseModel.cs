@@ -16,7 +16,7 @@ namespace pelnoLio.Models
         /// <summary>
         /// json 字符串转列表，空字符串为 null
         /// </summary>
-        public List<T> JsonStringToListObjec<T>(string json)
+        public List<T> JsonStringToListObject<T>(string json)
         {
             return string.IsNullOrEmpty(json) ? null : SerializeHelper.JsonDeserialize<List<T>>(json);
         }

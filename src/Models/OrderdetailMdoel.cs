@@ -54,7 +54,7 @@ namespace pelnoLio.Models
             {
                 if (_tokeroperidList==null && !string.IsNullOrEmpty(tokeroperid))
                 {
-                    _tokeroperidList = this.JsonStringToListObjec<int>(tokeroperid);
+                    _tokeroperidList = this.JsonStringToListObject<int>(tokeroperid);
                 }
                 return _tokeroperidList;
             }
@@ -83,7 +83,7 @@ namespace pelnoLio.Models
             {
                 if (_cooperateoperidList == null && !string.IsNullOrEmpty(cooperateoperid))
                 {
-                    _cooperateoperidList = this.JsonStringToListObjec<int>(cooperateoperid);
+                    _cooperateoperidList = this.JsonStringToListObject<int>(cooperateoperid);
                 }
                 return _cooperateoperidList;
             }

@@ -149,7 +149,7 @@ namespace pelnoLio.Models
             {
                 if (_tokeroperidList == null && !string.IsNullOrEmpty(tokeroperid))
                 {
-                    _tokeroperidList= this.JsonStringToListObjec<int>( tokeroperid);
+                    _tokeroperidList= this.JsonStringToListObject<int>( tokeroperid);
                 }
                 return _tokeroperidList;
             }
@@ -178,7 +178,7 @@ namespace pelnoLio.Models
             {
                 if (_cooperateoperidList == null && !string.IsNullOrEmpty(cooperateoperid))
                 {
-                    _cooperateoperidList = this.JsonStringToListObjec<int>(cooperateoperid );
+                    _cooperateoperidList = this.JsonStringToListObject<int>(cooperateoperid );
                 }
                 return _cooperateoperidList;
             }

@@ -38,7 +38,7 @@ namespace pelnoLio.Models
         {
             get
             {
-                return _bankcardList= this.JsonStringToListObjec<string>(bankcard);
+                return _bankcardList= this.JsonStringToListObject<string>(bankcard);
             }
             set {
                 _bankcardList = value;
