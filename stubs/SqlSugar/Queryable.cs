@@ -1,6 +1,6 @@
 // Stands in for SqlSugar: queries. The tables are read whole and the callers' lambdas applied in
-// memory: joins (no match gives null on that side), where, group by (one row per group), order by,
-// select, distinct, paging.
+// memory: joins (no match is null on that side in conditions, and an entity of NULL columns after them),
+// where, group by (one row per group), order by, select, distinct, paging.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,7 +47,8 @@ namespace SqlSugar
                     return matched.Count > 0 ? matched : new List<object[]> { r };
                 }).ToList();
             }
-            rows = rows.Where(r => wheres.All(w => w(r)));
+            // Past the conditions, a side that found no match reads as its table's row of NULL columns.
+            rows = rows.Where(r => wheres.All(w => w(r))).Select(r => r.Select((e, i) => e ?? (i == 0 ? null : Activator.CreateInstance(joins[i - 1].Key))).ToArray());
             if (groupKey != null) rows = rows.GroupBy(groupKey).Select(g => g.First());
             var comparer = Comparer<object>.Create(Comparer.Default.Compare);
             IOrderedEnumerable<object[]> ordered = null;

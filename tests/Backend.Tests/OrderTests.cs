@@ -197,6 +197,29 @@ namespace Backend.Tests
             Assert.Equal(1, (int)answer["Total"]);
             Assert.Equal(code, (string)result["rows"].Single()["OrderMaster"]["watchescode"]);
             Assert.Equal(700m, (decimal)result["orderAmt"]);
+
+            // Orders saved with no number match no master: the left join reads as NULL columns, and each
+            // pricing of one is its own group.
+            var numbers = new[] { Code(), Code() }.Select(bare =>
+            {
+                Assert.True((bool)Ok(Post("api/NewOrder/SaveOrderNewDou", OrderBody(bare, user, branchid: branch))));
+                var order = Order(bare);
+                string number = (string)order["orderdetailMdoels"].Single()["orderno"];
+                Assert.True((bool)Ok(Post("api/NewOrder/SaveChange", new
+                {
+                    OrdermasterModel = new { id = (int)order["id"], orderno = number },
+                    OrderdetailMdoel = new { opertype = 4, orderno = number, operid = user },
+                    ImgModels = new object[0],
+                    PayModels = new object[0]
+                })));
+                return number;
+            }).ToList();
+            answer = Post("api/Order/GetPerformance", new { objectEntity = new { operid = user }, PageIndex = 1, PageCount = 50 });
+            result = Ok(answer);
+            Assert.Equal(3, (int)answer["Total"]);
+            Assert.All(numbers, number => Assert.Contains(result["rows"], r => (string)r["OrderDetail"]["orderno"] == number && r["OrderMaster"]["orderamt"].Type == JTokenType.Null));
+            Assert.Equal(2, (int)result["countFix"]);
+            Assert.Equal(700m, (decimal)result["orderAmt"]);
         }
 
         [Fact]
